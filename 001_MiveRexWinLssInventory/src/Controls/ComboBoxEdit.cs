@@ -1,0 +1,17 @@
+using DevExpress.XamarinForms.Editors;
+using Xamarin.Forms;
+using DevExpress.Utils;
+
+namespace MiveRex.WinLssInventory.Controls
+{
+    /// <summary>
+    /// App-wide combo box type, so screens can be restyled in one place.
+    /// </summary>
+    public class ComboBoxEdit : DevExpress.XamarinForms.Editors.ComboBoxEdit
+    {
+        public ComboBoxEdit() : base()
+        {
+
+        }
+    }
+}

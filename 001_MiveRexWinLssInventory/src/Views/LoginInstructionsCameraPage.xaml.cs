@@ -1,0 +1,17 @@
+using MiveRex.WinLssInventory.Helpers;
+using Xamarin.Forms.Xaml;
+
+namespace MiveRex.WinLssInventory.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class LoginInstructionsCameraPage : Xamarin.Forms.ContentPage
+    {
+        public LoginInstructionsCameraPage()
+        {
+            // Builds the XAML tree, which also creates the view model and wires the Appearing
+            // command.
+            this.InitializeComponent();
+            var isDevBuild = ApplicationSettings.IsDeveloperBuild;
+        }
+    }
+}

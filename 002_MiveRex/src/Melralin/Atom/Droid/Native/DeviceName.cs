@@ -1,0 +1,34 @@
+using System;
+using MiveRex.WinLssInventory.Services;
+using Xamarin.Essentials;
+
+namespace Melralin.Atom.Droid.Native
+{
+    public class DeviceName : IDeviceName
+    {
+        public DeviceName()
+        {
+        }
+
+        /// <summary>
+        /// Returns the device name from Xamarin.Essentials, or "unknown device" if the lookup
+        /// throws.
+        /// </summary>
+        [Obsolete]
+        string IDeviceName.DeviceName()
+        {
+            string stbDeviceName = "unknown device";
+
+            try
+            {
+                stbDeviceName = DeviceInfo.Name;
+                return stbDeviceName;
+            }
+            catch (Exception)
+            {
+            }
+
+            return stbDeviceName;
+        }
+    }
+}

@@ -1,0 +1,26 @@
+using Android.Widget;
+using AndroidX.Core.Text;
+using MiveRex.WinLssInventory.Interfaces;
+
+namespace MiveRex.WinLssInventory.Droid.Native
+{
+    public class MessageAndroid : IMessage
+    {
+        public void ShowToast(string message,string foreColor,string backColor)
+        {
+            // The message and colours are inserted into HTML unescaped, so markup characters in
+            // them are parsed as HTML. The colours must be values the font tag accepts.
+            Android.Text.ISpanned htmlFormattedString = HtmlCompat.FromHtml($"<font color='{foreColor}'>{message}</font>", HtmlCompat.FromHtmlOptionUseCssColors);
+           
+            Toast.MakeText(Android.App.Application.Context, htmlFormattedString,
+               ToastLength.Short).Show();
+
+        }
+        public void ShowToast(string message)
+        {
+            Toast.MakeText(Android.App.Application.Context, message,
+               ToastLength.Short).Show();
+
+        }
+    }
+}
