@@ -22,11 +22,11 @@ namespace MiveRex.WinLssInventory
             {
                 CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("en-US");
                 CultureInfo.CurrentCulture = new CultureInfo("en-US");
-                Properties.Resources.Culture = LocalizationResourceManager.Current.CurrentCulture;
+                MiveRex.WinLssInventory.Properties.Resources.Culture = LocalizationResourceManager.Current.CurrentCulture;
             };
 
             // Must come before InitializeAsync, which sets CurrentCulture on this manager.
-            LocalizationResourceManager.Current.Init(Properties.Resources.ResourceManager);
+            LocalizationResourceManager.Current.Init(MiveRex.WinLssInventory.Properties.Resources.ResourceManager);
 
             // Not awaited: the shell is built while the store and language are still loading, and
             // the handler above updates the texts once the culture is set.

@@ -1,4 +1,3 @@
-using MiveRex.WinLssInventory.Resources;
 using Xamarin.Forms;
 
 namespace MiveRex.WinLssInventory.Controls

@@ -1,6 +1,5 @@
 using DevExpress.XamarinForms.Editors;
 using Xamarin.Forms;
-using DevExpress.Utils;
 
 namespace MiveRex.WinLssInventory.Controls
 {

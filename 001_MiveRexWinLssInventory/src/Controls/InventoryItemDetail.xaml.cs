@@ -1,9 +1,7 @@
 namespace MiveRex.WinLssInventory.Controls
 {
     using System.Runtime.CompilerServices;
-    using DevExpress.XamarinForms.Core;
     using DevExpress.XamarinForms.Editors;
-    using DevExpress.XamarinForms.Grid;
     using FontAwesome;
     using MiveRex.WinLssInventory.Helpers;
     using MiveRex.WinLssInventory.Models;

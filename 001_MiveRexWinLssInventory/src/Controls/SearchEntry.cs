@@ -6,23 +6,8 @@ namespace MiveRex.WinLssInventory.Controls
 	/// Entry with bindable corner radius, border colour and padding, meant for renderers to read
 	/// when drawing the field.
 	/// </summary>
-	public class SearchEntry : Entry
+	public class SearchEntry : BorderEntry
 	{
-
-		public static readonly BindableProperty CorderRadiusProperty = BindableProperty.Create(
-		  propertyName: "CornerRadius",
-		  returnType: typeof(int),
-		  declaringType: typeof(BorderEntry),
-		  defaultValue: 0,
-		  defaultBindingMode: BindingMode.TwoWay);
-
-		public static readonly BindableProperty BorderColorProperty = BindableProperty.Create(
-			propertyName: "BorderThickness",
-			returnType: typeof(Color),
-			declaringType: typeof(BorderEntry),
-			defaultValue: Color.AliceBlue,
-			defaultBindingMode: BindingMode.TwoWay);
-
 		/// <summary>
 		/// Padding is registered on SearchEntry and defaults to a zero Thickness, so no inset
 		/// unless set.
@@ -33,18 +18,6 @@ namespace MiveRex.WinLssInventory.Controls
 			declaringType: typeof(SearchEntry),
 			defaultValue: new Thickness(),
 			defaultBindingMode: BindingMode.TwoWay);
-
-		public int EntryCornerRadius
-		{
-			get { return (int)GetValue(CorderRadiusProperty); }
-			set { SetValue(CorderRadiusProperty, value); }
-		}
-
-		public Color EntryBorderColor
-		{
-			get { return (Color)GetValue(BorderColorProperty); }
-			set { SetValue(BorderColorProperty, value); }
-		}
 
 		/// <summary>
 		/// Hides any inherited Padding member; reads and writes go through PaddingProperty.

@@ -5,7 +5,6 @@ using System.Runtime.CompilerServices;
 using System.Text;
 using Xamarin.Forms;
 using DevExpress.XamarinForms.DataGrid;
-using MiveRex.WinLssInventory.Resources;
 using Xamarin.CommunityToolkit.ObjectModel;
 using System.Linq;
 using DevExpress.Data;
@@ -51,14 +50,6 @@ namespace MiveRex.WinLssInventory.Controls
             // the FilterCommand request change only once the value is committed.
             ImmediateUpdateAutoFilter = false;
         }
-    }
-
-    /// <summary>
-    /// Lets the grid read a column's outgoing field name without knowing its concrete column type.
-    /// </summary>
-    public interface ICustomColumn
-    {
-        string SerializedField { get; set; }
     }
 
     public partial class DataGrid : DevExpress.XamarinForms.DataGrid.DataGridView
@@ -205,6 +196,13 @@ namespace MiveRex.WinLssInventory.Controls
                 retVal = new FilterParams { Anywhere = true };
             }
             return retVal;
+        }
+        /// <summary>
+        /// Check columns filter on a boolean; every other column filters on its text.
+        /// </summary>
+        private FilterDataType GetFilterDataType(GridColumn column)
+        {
+            return column is CheckBoxColumn ? FilterDataType.Boolean : FilterDataType.String;
         }
         private string GetFilterValue(GridColumn column)
         {

@@ -1,4 +1,3 @@
-using MiveRex.WinLssInventory.CyrilinObjects;
 using System.Windows.Input;
 using Xamarin.Forms;
 

@@ -24,7 +24,7 @@ namespace MiveRex.WinLssInventory.Helpers
         /// <summary>
         /// A null value gives defaultValue, since the NullReferenceException is caught.
         /// </summary>
-        public static string ToString(object value, string defaultValue)
+        public static string ToString(object value, string defaultValue = null)
         {
             string r = null;
             try
@@ -41,7 +41,7 @@ namespace MiveRex.WinLssInventory.Helpers
         /// <summary>
         /// On failure it returns default(T), so 0 or null cannot be told apart from a real value.
         /// </summary>
-        public static T ChangeTo<T>(object value)
+        public static T ChangeTo<T>(this object value)
         {
             T r = default(T);
             try

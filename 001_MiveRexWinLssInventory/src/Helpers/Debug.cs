@@ -1,10 +1,8 @@
 using MiveRex.WinLssInventory.JsonTemplates;
 using DevExpress.XamarinForms.DataGrid;
-using DevExpress.XamarinForms.DataGrid.Native;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using MiveRex.WinLssInventory.Models;
-using MiveRex.WinLssInventory.Renderers.CollectionView;
 using MiveRex.WinLssInventory.Security;
 using System;
 using System.Net.Http;

@@ -1,11 +1,7 @@
 using MiveRex.WinLssInventory.JsonTemplates;
-using MiveRex.WinLssInventory.CyrilinObjects;
 using DevExpress.XamarinForms.DataGrid;
-using DevExpress.XamarinForms.DataGrid.Native;
-using MiveRex.WinLssInventory.Renderers.CollectionView;
 using System.Runtime.CompilerServices;
 using Xamarin.CommunityToolkit.UI.Views;
-using MiveRex.WinLssInventory.CyrilinObjects.ClientProduct;
 
 namespace MiveRex.WinLssInventory.Helpers
 {

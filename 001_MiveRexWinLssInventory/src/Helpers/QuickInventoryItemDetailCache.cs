@@ -1,4 +1,3 @@
-using MiveRex.WinLssInventory.CyrilinObjects.ClientProduct;
 using System.Collections.Generic;
 
 namespace MiveRex.WinLssInventory.Helpers

@@ -1,5 +1,3 @@
-using MiveRex.WinLssInventory.CyrilinObjects;
-using MiveRex.WinLssInventory.CyrilinObjects.ClientProduct;
 using System;
 using System.Collections.Generic;
 

@@ -1,9 +1,5 @@
 using MiveRex.WinLssInventory.JsonTemplates;
-using MiveRex.WinLssInventory.CyrilinObjects;
-using MiveRex.WinLssInventory.CyrilinObjects.ClientProduct;
 using DevExpress.XamarinForms.DataGrid;
-using DevExpress.XamarinForms.DataGrid.Native;
-using MiveRex.WinLssInventory.Renderers.CollectionView;
 using System.Collections;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;

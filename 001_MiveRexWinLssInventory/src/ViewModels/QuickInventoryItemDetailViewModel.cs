@@ -210,7 +210,7 @@ namespace MiveRex.WinLssInventory.ViewModels
             OptionalParam<bool> httpStatus = new OptionalParam<bool>();
             HttpHelper httpHelper = new HttpHelper();
             string msg = "";
-            msg = await httpHelper.GetDataWithApiKey(AppSession.Instance.Token, gtin, "gtin", httpStatus, pageLoadedFromHistory: true);
+            msg = await httpHelper.GetDataWithApiKey(AppSession.Instance.Token, gtin, "gtin", httpStatus, escapeCharacters: true);
 
             // An empty JSON array is treated like a failed request and reported as an unknown
             // code.

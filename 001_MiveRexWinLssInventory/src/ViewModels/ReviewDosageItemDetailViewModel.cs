@@ -3,10 +3,8 @@ using System.Globalization;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using MiveRex.WinLssInventory.Helpers;
-using MiveRex.WinLssInventory.Views.Templates;
 using Xamarin.CommunityToolkit.ObjectModel;
 using Xamarin.Forms;
-using static WinLSS.LogicHelpers.GeneralLogic;
 using Debug = MiveRex.WinLssInventory.Helpers.Debug;
 using MiveRex.WinLssInventory.JsonTemplates;
 using MiveRex.WinLssInventory.Services;
@@ -147,7 +145,7 @@ namespace MiveRex.WinLssInventory.ViewModels
             
                 // This runs after an await and may continue off the main thread; it depends on
                 // GoToPageWithoutThreadSafety dispatching the navigation.
-                NavigationHelper.GoToPageWithoutThreadSafety("..", isAddedToStack: true);
+                NavigationHelper.GoToPageWithoutThreadSafety("..", animate: true);
           
             }
 

@@ -40,7 +40,7 @@ namespace MiveRex.WinLssInventory.Views
         /// Runs for every decode while analysis is on, so the same code can raise BarcodeScanned
         /// repeatedly; the shared Scanner holds only the latest Barcode.
         /// </summary>
-        public void scanView_OnScanResult(Result result)
+        public void scanView_OnScanResult(ZXing.Result result)
         {
             try
             {

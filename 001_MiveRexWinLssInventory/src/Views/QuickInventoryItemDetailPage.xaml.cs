@@ -13,6 +13,9 @@ namespace MiveRex.WinLssInventory.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class QuickInventoryItemDetailPage : ContentPage
     {
+        private Entry borderEntry1;
+        private StackLayout stackLayoutSpinningIcon;
+
         public QuickInventoryItemDetailPage()
         {
             InitializeComponent();

@@ -9,8 +9,20 @@ using Xamarin.Forms.Xaml;
 #nullable disable
 namespace MiveRex.WinLssInventory.Views;
 
+[XamlCompilation(XamlCompilationOptions.Compile)]
 public partial class ReviewDosageItemDetailPage : ContentPage
 {
+  private Entry borderEntry1;
+  private StackLayout stackLayoutSpinningIcon;
+
+  public ReviewDosageItemDetailPage()
+  {
+    InitializeComponent();
+    // Replaces the view model that InitializeComponent already assigned, so all bindings
+    // end up on this second instance.
+    this.BindingContext = new ReviewDosageItemDetailViewModel();
+  }
+
   private static readonly Color HeaderColor = Color.FromRgb(4, 136, 76);
   private static readonly Color AccentColor = Color.FromRgb(70, 184, 142);
   private static readonly Color CaptionColor = Color.FromRgb(130, 128, 128);
