@@ -5,7 +5,12 @@ namespace MiveRex.WinLssInventory.Helpers
         /// <summary>
         /// Base address for server calls; it is a public field, so it can be replaced at run time.
         /// </summary>
-        public static string URL = "https://inventory.example/";
+        public static string URL = System.Environment.GetEnvironmentVariable("WINLSS_URL") ?? "https://inventory.example/";
+
+        /// <summary>
+        /// Base address of the update server; CheckForUpdate appends support/....
+        /// </summary>
+        public static string UpdateURL = System.Environment.GetEnvironmentVariable("WINLSS_UPDATE_URL") ?? "https://updates.example/";
 
         public static bool IsCameraUsedForScanning { get; set; }
 

@@ -147,7 +147,7 @@ namespace MiveRex.WinLssInventory.ViewModels
             try
             {
                 HttpHelper httpHelper = new HttpHelper();
-                string result = await httpHelper.SimpleGet($"https://updates.example/support/getversion.php?uid={AppSession.Instance.PharmacyBusinessId}&app=mobinventura&version=1.0");
+                string result = await httpHelper.SimpleGet($"{ApplicationSettings.UpdateURL}support/getversion.php?uid={AppSession.Instance.PharmacyBusinessId}&app=mobinventura&version=1.0");
                 Helpers.Debug.WriteString(string.Format("[winlss] MainMenuViewModel.cs CheckForUpdate result {0}", result.Length));
                 
                 string[] resultSplit = result.Split('|');
@@ -183,7 +183,7 @@ namespace MiveRex.WinLssInventory.ViewModels
                     
                     try
                     {
-                        string url = $"https://updates.example/support/download.php?hash=" + hash + "&status=get";
+                        string url = $"{ApplicationSettings.UpdateURL}support/download.php?hash=" + hash + "&status=get";
                         using (var client = new HttpClientDownloadWithProgress(url))
                         {
                             
