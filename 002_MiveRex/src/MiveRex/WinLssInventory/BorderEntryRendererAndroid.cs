@@ -6,6 +6,8 @@ using MiveRex.WinLssInventory.Controls;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(MiveRex.WinLssInventory.Controls.BorderEntry), typeof(MiveRex.WinLssInventory.BorderEntryRendererAndroid))]
+
 namespace MiveRex.WinLssInventory
 {
     /// <summary>

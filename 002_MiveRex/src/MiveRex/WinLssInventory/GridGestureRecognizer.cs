@@ -5,6 +5,8 @@ using MiveRex.WinLssInventory.Gestures;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(Grid), typeof(MiveRex.WinLssInventory.GridGestureRecognizer))]
+
 namespace MiveRex.WinLssInventory
 {
     /// <summary>

@@ -1,9 +1,10 @@
 using System;
 using Android.Content;
-using Android.Views.Animations;
 using MiveRex.WinLssInventory.Controls;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
+
+[assembly: ExportRenderer(typeof(MiveRex.WinLssInventory.Controls.SearchEntry), typeof(MiveRex.WinLssInventory.SearchEntryRendererAndroid))]
 
 namespace MiveRex.WinLssInventory
 {

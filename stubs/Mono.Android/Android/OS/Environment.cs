@@ -9,11 +9,11 @@ namespace Android.OS
         public const string DirectoryDocuments = "Documents";
 
         /// <summary>
-        /// Shared storage is the "sdcard" folder in the device's home folder (the device's data folder).
+        /// Shared storage is the "sdcard" folder in the home folder (the device's data folder).
         /// </summary>
         public static Java.IO.File GetExternalStoragePublicDirectory(string type)
         {
-            string home = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
+            string home = System.Environment.GetFolderPath(System.Environment.SpecialFolder.UserProfile);
             return new Java.IO.File(Path.Combine(home, "sdcard", type));
         }
     }

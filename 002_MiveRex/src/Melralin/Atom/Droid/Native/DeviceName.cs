@@ -2,6 +2,8 @@ using System;
 using MiveRex.WinLssInventory.Services;
 using Xamarin.Essentials;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Melralin.Atom.Droid.Native.DeviceName))]
+
 namespace Melralin.Atom.Droid.Native
 {
     public class DeviceName : IDeviceName

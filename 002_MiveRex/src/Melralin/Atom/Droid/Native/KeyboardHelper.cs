@@ -3,6 +3,8 @@ using Android.Content;
 using Android.Views.InputMethods;
 using MiveRex.WinLssInventory.Services;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Melralin.Atom.Droid.Native.KeyboardHelper))]
+
 namespace Melralin.Atom.Droid.Native
 {
     public class KeyboardHelper : IKeyboardHelper

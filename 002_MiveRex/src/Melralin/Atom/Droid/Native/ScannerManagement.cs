@@ -3,6 +3,8 @@ using System.Threading.Tasks;
 using MiveRex.WinLssInventory.Helpers;
 using MiveRex.WinLssInventory.Services;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Melralin.Atom.Droid.Native.ScannerManagement))]
+
 namespace Melralin.Atom.Droid.Native
 {
 	/// <summary>

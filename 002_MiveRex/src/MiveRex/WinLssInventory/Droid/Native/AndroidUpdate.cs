@@ -10,6 +10,8 @@ using Xamarin.Forms;
 using Application = Android.App.Application;
 using Environment = System.Environment;
 
+[assembly: Xamarin.Forms.Dependency(typeof(MiveRex.WinLssInventory.Droid.Native.AndroidUpdate))]
+
 namespace MiveRex.WinLssInventory.Droid.Native
 {
     public class AndroidUpdate : IUpdate

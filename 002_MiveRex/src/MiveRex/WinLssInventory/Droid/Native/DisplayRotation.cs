@@ -1,5 +1,7 @@
 using MiveRex.WinLssInventory.Services;
 
+[assembly: Xamarin.Forms.Dependency(typeof(MiveRex.WinLssInventory.Droid.Native.DisplayRotation))]
+
 namespace MiveRex.WinLssInventory.Droid.Native
 {
     public class DisplayRotation : IDisplayRotationService

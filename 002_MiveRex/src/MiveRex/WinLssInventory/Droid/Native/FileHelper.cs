@@ -5,6 +5,8 @@ using System.IO;
 using System.Linq;
 using Xamarin.Essentials;
 
+[assembly: Xamarin.Forms.Dependency(typeof(MiveRex.WinLssInventory.Droid.Native.FileHelper))]
+
 namespace MiveRex.WinLssInventory.Droid.Native
 {
     public class FileHelper : MiveRex.WinLssInventory.Interfaces.IFileHelper

@@ -2,6 +2,8 @@ using Android.Widget;
 using AndroidX.Core.Text;
 using MiveRex.WinLssInventory.Interfaces;
 
+[assembly: Xamarin.Forms.Dependency(typeof(MiveRex.WinLssInventory.Droid.Native.MessageAndroid))]
+
 namespace MiveRex.WinLssInventory.Droid.Native
 {
     public class MessageAndroid : IMessage
