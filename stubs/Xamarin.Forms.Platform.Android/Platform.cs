@@ -2,7 +2,6 @@
 // Xamarin.Forms' API) what the device's screen shows: the displayed page, realised with its renderers and the rows
 // of its item views, and the alerts open over it. Everything here runs on the UI thread.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -100,6 +99,29 @@ namespace Xamarin.Forms.Platform.Android
                 return true;
             }
             return false;
+        }
+
+        /// <summary>
+        /// The back key on the newest dialog: it closes as cancelled (an alert gives false, an action sheet its
+        /// cancel text). False when no dialog is open.
+        /// </summary>
+        public static bool DismissDialog()
+        {
+            if (dialogs.Count == 0)
+            {
+                return false;
+            }
+            object dialog = dialogs[dialogs.Count - 1];
+            dialogs.Remove(dialog);
+            if (dialog is AlertArguments alert)
+            {
+                alert.SetResult(false);
+            }
+            else
+            {
+                ((ActionSheetArguments)dialog).SetResult(((ActionSheetArguments)dialog).Cancel);
+            }
+            return true;
         }
 
         /// <summary>
@@ -325,20 +347,22 @@ namespace Xamarin.Forms.Platform.Android
             Activity = activity;
             MessagingCenter.Unsubscribe<Page, AlertArguments>(activity, Page.AlertSignalName);
             MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(activity, Page.ActionSheetSignalName);
-            MessagingCenter.Subscribe<Page, AlertArguments>(activity, Page.AlertSignalName, (page, arguments) =>
+            MessagingCenter.Subscribe<Page, AlertArguments>(activity, Page.AlertSignalName, (page, arguments) => Open(page, arguments));
+            MessagingCenter.Subscribe<Page, ActionSheetArguments>(activity, Page.ActionSheetSignalName, (page, arguments) => Open(page, arguments));
+        }
+
+        /// <summary>A dialog of a page of the shown app opens on the main thread.</summary>
+        static void Open(Page page, object arguments)
+        {
+            if (Device.IsInvokeRequired)
             {
-                if (IsShown(page))
-                {
-                    dialogs.Add(arguments);
-                }
-            });
-            MessagingCenter.Subscribe<Page, ActionSheetArguments>(activity, Page.ActionSheetSignalName, (page, arguments) =>
+                Device.BeginInvokeOnMainThread(() => Open(page, arguments));
+                return;
+            }
+            if (IsShown(page))
             {
-                if (IsShown(page))
-                {
-                    dialogs.Add(arguments);
-                }
-            });
+                dialogs.Add(arguments);
+            }
         }
 
         static bool IsShown(Element element)
