@@ -65,6 +65,9 @@ namespace MiveRex.WinLssInventory.Tests
                         field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
                 }
             }
+            // Initialised where they are declared, as a new process has them.
+            StandardInventoryItemDetailCache.GTINs = new System.Collections.Generic.List<string>();
+            QuickInventoryItemDetailCache.GTINs = new System.Collections.Generic.List<string>();
         }
 
         public void Dispose()

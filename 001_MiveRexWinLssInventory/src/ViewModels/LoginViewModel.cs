@@ -189,10 +189,11 @@ namespace MiveRex.WinLssInventory.ViewModels
                                 itemWinLssDeviceId.Visibility = 1;
                                 itemWinLssDeviceId.Value = serverDeviceResponseData.DeviceId;
                                 itemWinLssDeviceId.Name = "WinLssDeviceId";
-                                // Persists the server-assigned device id under "WinLssDeviceId",
-                                // so the next login sends it and takes the "not first time"
-                                // branch.
+                                // Persists the server-assigned device id under "WinLssDeviceId"
+                                // and keeps it in the session, so the next login (in this run or
+                                // after a restart) sends it and takes the "not first time" branch.
                                 await SetupDatabase.Current.SaveItem(itemWinLssDeviceId);
+                                WinLSS.Helpers.AppSession.Instance.WinLssDeviceIdSaved = serverDeviceResponseData.DeviceId;
                             }
                             else
                             {
