@@ -349,8 +349,8 @@ namespace AndroidDevice
         }
 
         /// <summary>
-        /// Waits until the main thread has nothing to do and no HTTP request is in flight for QuietPeriod, or
-        /// until timeout has passed.
+        /// Waits until the main thread has nothing to do, no work waits for a pool thread and no HTTP request is
+        /// in flight for QuietPeriod, or until timeout has passed.
         /// </summary>
         void Settle(TimeSpan timeout)
         {
@@ -359,7 +359,7 @@ namespace AndroidDevice
             while (DateTime.UtcNow < deadline)
             {
                 DateTime last = loop.LastActivity > http.LastActivity ? loop.LastActivity : http.LastActivity;
-                if (loop.IsIdle && http.InFlight <= 0 && DateTime.UtcNow - last >= QuietPeriod)
+                if (loop.IsIdle && http.InFlight <= 0 && ThreadPool.PendingWorkItemCount == 0 && DateTime.UtcNow - last >= QuietPeriod)
                 {
                     return;
                 }

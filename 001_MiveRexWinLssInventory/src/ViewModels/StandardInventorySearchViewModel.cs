@@ -758,8 +758,7 @@ namespace MiveRex.WinLssInventory.ViewModels
                                 StandardInventoryItemDetailCache.Type = "EAN13";
                                 StandardInventoryItemDetailCache.GTINs.Clear();
                                 StandardInventoryItemDetailCache.GTINs.Add(barcode.Text);
-                                // Always true at this point because both conditions are checked
-                                // above; with no results nothing is shown.
+                            }
                                 if (httpStatus.IsSuccess == true && items.Count > 0)
                                 {
                                     Helpers.Debug.WriteString("[winlss] InventorySearchViewModel.cs OnBarcodeScanned this.ProcessProductsResponse(response) 3");
@@ -770,7 +769,6 @@ namespace MiveRex.WinLssInventory.ViewModels
                                     Helpers.Debug.WriteString($"[winlss] InventorySearchViewModel.cs OnBarcodeScanned cant do this.ProcessProductsResponse(response) 3");
                                     Alerts.DisplayUnknownCodeAlert();
                                 }
-                            }
                         }
                         else
                         {
