@@ -407,6 +407,9 @@ namespace MiveRex.WinLssInventory.ViewModels
                         group => group.Select(item => item.StockNo).Distinct().ToList()
                     );
 
+                // The GTIN cache is cleared once, so after the loops it holds the GTINs of every
+                // listed pair.
+                QuickInventoryItemDetailCache.GTINs.Clear();
                 foreach (var keyValuePairItem in filteredItems)
                 {
                     foreach (var stockNumberInLoop in keyValuePairItem.Value)
@@ -470,9 +473,6 @@ namespace MiveRex.WinLssInventory.ViewModels
                         // For example, lots of 3, 0 and 5 give 8.
                         int quantitySum = items1.Sum(item1 => item1.Quantity);
 
-                        // The GTIN cache is cleared for every pair. After the loops it holds only
-                        // the GTINs of the last pair processed.
-                        QuickInventoryItemDetailCache.GTINs.Clear();
                         items1.ForEach(item1 =>
                         {
                             item1.GTINs.ForEach(gtin => QuickInventoryItemDetailCache.GTINs.Add(gtin));
@@ -725,8 +725,6 @@ namespace MiveRex.WinLssInventory.ViewModels
 
                     InventoryItems.Clear();
 
-                    StackLayoutSpinningIconVisibility = true;
-
                     string gtinToProcess = "";
 
                     // Both spellings of each format are accepted, because the hardware scanner and
@@ -756,6 +754,8 @@ namespace MiveRex.WinLssInventory.ViewModels
                         Interlocked.Exchange(ref AppSession.Instance.IsProcessingBarcode, 0);
                         return;
                     }
+
+                    StackLayoutSpinningIconVisibility = true;
 
                     var httpStatus = new OptionalParam<bool>();
 

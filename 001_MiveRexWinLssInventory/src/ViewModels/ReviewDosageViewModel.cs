@@ -282,6 +282,7 @@ namespace MiveRex.WinLssInventory.ViewModels
             // Clearing before the delay keeps rows from a previous visit off screen while the new
             // list loads.
             InventoryItems.Clear();
+            InventoryItemsBackupCache = null;
             await Task.Delay(333);
             Debug.WriteString("[winlss] ConfirmSendViewModel.cs OnPageAppearing");
             StackLayoutSpinningIconVisibility = true;

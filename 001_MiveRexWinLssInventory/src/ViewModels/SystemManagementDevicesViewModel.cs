@@ -61,7 +61,7 @@ namespace MiveRex.WinLssInventory.ViewModels
 
                         state = await Application.Current.MainPage.DisplayAlert(
                         Properties.Resources.SystemManagementDevicesPageConfirmClone,
-                        Properties.Resources.SystemManagementDevicesPageConfirmCloneQuestion,
+                        string.Format(Properties.Resources.SystemManagementDevicesPageConfirmCloneQuestion, item.DeviceName),
                         Properties.Resources.Yes,
                         Properties.Resources.No);
 
@@ -172,8 +172,7 @@ namespace MiveRex.WinLssInventory.ViewModels
                 var responseString2 = await httpHelper2.GetDataWithApiKey(AppSession.Instance.Token,"", "device/other", optionalParam, true);
 
                 var List = JsonConvert.DeserializeObject<List<ServerDevicesOtherResponseData>>(responseString2);
-                // Items are appended without clearing, so each appearance of the page adds the
-                // devices again.
+                DeviceItems.Clear();
                 foreach (var serverResponse2 in List)
                 {
                     Debug.WriteString("[winlss] SystemManagementDevicesViewModel.cs OnPageAppearing  foreach loop " + serverResponse2.DeviceName);
