@@ -42,8 +42,8 @@ namespace MiveRex.WinLssInventory.Tests
 
             string review = app.Run("tap Materiál bol už zaevidovaný");
             Assert.Contains("page: ReviewDosagePage", review);
-            Assert.Contains("row: Paralen 500 mg | 56214PAR500 | tbl 24x500 mg | 05/26 | 2.79€  | 7", review);
-            Assert.Contains("row: Ibalgin Rapid 400 mg | 33190IBR400 | cps mol 24x400 mg | 01/27 | 5.89€  | 4", review);
+            Assert.Contains("row: Paralen 500 mg | 56214PAR500 | tbl 24x500 mg | PA2301 | 05/26 | 2.79€  | 7", review);
+            Assert.Contains("row: Ibalgin Rapid 400 mg | 33190IBR400 | cps mol 24x400 mg | IR2402 | 01/27 | 5.89€  | 4", review);
 
             string detail = app.Run("tap Paralen 500 mg");
             Assert.Contains("page: ReviewDosageItemDetailPage", detail);

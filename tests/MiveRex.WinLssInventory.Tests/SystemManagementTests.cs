@@ -29,11 +29,14 @@ namespace MiveRex.WinLssInventory.Tests
             Assert.Contains("checkbox: [ ] (checkbox 1)", OpenPage(app, "Nastavenia aplikácie"));
             Assert.Contains("checkbox: [x] (checkbox 1)", app.Run("tap checkbox 1"));
             Assert.True(ApplicationSettings.IsHideZeroQuantitytItemsActive);
+            Assert.Contains("checkbox: [x] (checkbox 5)", app.Run("tap checkbox 5"));
+            Assert.True(ApplicationSettings.IsSoundOnScanInactive);
             Assert.Contains("page: MainMenuPage", app.Run("tap button 1"));
             Assert.Equal("True", (await SetupDatabase.Current.GetItem("IsHideZeroQuantitytItemsActive")).Value);
 
             app.Restart();
             Assert.True(ApplicationSettings.IsHideZeroQuantitytItemsActive);
+            Assert.True(ApplicationSettings.IsSoundOnScanInactive);
             Assert.Contains("checkbox: [x] (checkbox 1)", OpenPage(app, "Nastavenia aplikácie"));
         }
 
