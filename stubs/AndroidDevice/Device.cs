@@ -30,6 +30,7 @@ namespace AndroidDevice
         static Device running;
 
         readonly object outputLock = new object();
+        int idlePoolThreads;
         readonly List<string> reports = new List<string>();
         readonly List<Activity> activities = new List<Activity>();
         readonly Dictionary<string, string> savedVariables = new Dictionary<string, string>();
@@ -147,6 +148,7 @@ namespace AndroidDevice
                 DeviceHost.Report = Report;
                 DeviceHost.StartActivity = StartActivity;
 
+                idlePoolThreads = BusyPoolThreads();
                 loop = new UiLoop(e => Report("exception on main thread: " + e));
                 return Capture(() =>
                 {
@@ -349,8 +351,8 @@ namespace AndroidDevice
         }
 
         /// <summary>
-        /// Waits until the main thread has nothing to do, no work waits for a pool thread and no HTTP request is
-        /// in flight for QuietPeriod, or until timeout has passed.
+        /// Waits until the main thread has nothing to do, no work waits for or runs on a pool thread and no HTTP
+        /// request is in flight for QuietPeriod, or until timeout has passed.
         /// </summary>
         void Settle(TimeSpan timeout)
         {
@@ -359,12 +361,21 @@ namespace AndroidDevice
             while (DateTime.UtcNow < deadline)
             {
                 DateTime last = loop.LastActivity > http.LastActivity ? loop.LastActivity : http.LastActivity;
-                if (loop.IsIdle && http.InFlight <= 0 && ThreadPool.PendingWorkItemCount == 0 && DateTime.UtcNow - last >= QuietPeriod)
+                if (loop.IsIdle && http.InFlight <= 0 && ThreadPool.PendingWorkItemCount == 0 && BusyPoolThreads() <= idlePoolThreads && DateTime.UtcNow - last >= QuietPeriod)
                 {
                     return;
                 }
                 Thread.Sleep(20);
             }
+        }
+
+        /// <summary>Pool threads at work: the app's background work (database, readers) and whatever the host process
+        /// already had at work when the device started (idlePoolThreads).</summary>
+        static int BusyPoolThreads()
+        {
+            ThreadPool.GetMaxThreads(out int maxWorkers, out _);
+            ThreadPool.GetAvailableThreads(out int freeWorkers, out _);
+            return maxWorkers - freeWorkers;
         }
 
         // The system's part.
