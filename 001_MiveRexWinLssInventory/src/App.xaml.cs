@@ -61,7 +61,6 @@ namespace MiveRex.WinLssInventory
             {
                 var setupItem = await SetupDatabase.Current.GetItem("Language");
                 var cultureName = setupItem?.Value ?? "sk";
-                cultureName = "sk";
                 LocalizationResourceManager.Current.CurrentCulture = new CultureInfo(cultureName);
                 Debug.WriteString("culture name " + LocalizationResourceManager.Current.CurrentCulture.Name);
                 return true;

@@ -93,7 +93,8 @@ namespace MiveRex.WinLssInventory
             Routing.RegisterRoute(nameof(SystemManagementDevicesPage), typeof(SystemManagementDevicesPage));
             Routing.RegisterRoute(nameof(QuickInventorySearchPage), typeof(QuickInventorySearchPage));
             Routing.RegisterRoute(nameof(InventoryInformationPage), typeof(InventoryInformationPage));
-            Routing.RegisterRoute(nameof(LoginInstructionsCameraPage), typeof(LoginInstructionsCameraPage));
+            // LoginInstructionsCameraPage, like LoginScannerPage below, is reached only as a shell
+            // item's route, so it is not registered here.
 
             // The shell is its own binding context, so XAML bindings in the shell resolve
             // IsLogged, Username and the mode flags directly against these bindable properties.

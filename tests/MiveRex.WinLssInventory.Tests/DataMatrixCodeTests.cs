@@ -31,13 +31,25 @@ namespace MiveRex.WinLssInventory.Tests
         }
 
         [Fact]
-        public void UnknownIndicatorStopsAndKeepsWhatWasRead()
+        public void UnknownIndicatorOrAFieldCutShortStopsAndKeepsWhatWasRead()
         {
             var code = DataMatrixCode.ParseDataMatrix("0108594001234567" + "99XYZ");
 
             Assert.Equal("8594001234567", code.ProductCode);
             Assert.Equal("", code.Lot);
             Assert.Equal("", code.Expiration);
+
+            var cut = DataMatrixCode.ParseDataMatrix("0108594001234567" + "1727");
+            Assert.Equal(("8594001234567", ""), (cut.ProductCode, cut.Expiration));
+            Assert.Equal("8594001234567", DataMatrixCode.ParseDataMatrix("0108594001234567" + "1").ProductCode);
+        }
+
+        [Fact]
+        public void BarcodeParserTakesEachFieldWithoutItsLetter()
+        {
+            var data = BarcodeParser.Parser("P12-3|T34|V56", "DATAMATRIX");
+
+            Assert.Equal(("123", "34", "56"), (data.Part, data.Lot, data.Vendor));
         }
     }
 }

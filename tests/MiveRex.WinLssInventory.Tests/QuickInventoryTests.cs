@@ -22,12 +22,14 @@ namespace MiveRex.WinLssInventory.Tests
         public void TypedSearchOpensTheProductAndItsCountIsSavedToTheServer()
         {
             using var app = RunningApp.Start();
+            app.Server.Store.Products[0].Producer = "Zentiva & Co";
             OpenTheSearch(app);
 
             Assert.Contains("row: Paralen 500 mg", app.Run("type entry1 Para"));
             string detail = app.Run("tap Paralen 500 mg");
             Assert.Contains("page: QuickInventoryItemDetailPage", detail);
-            Assert.Contains("label: PA2405", detail);
+            // The lot that expires first, PA2301 (05/26), stands for the card in its warehouse.
+            Assert.Contains("label: PA2301", detail);
             Assert.Contains("label: 20 ks / Sklad č. 1", detail);
             Assert.Contains("entry: [entry 1] 1", detail);
             Assert.Contains("entry: [entry 1] 2", app.Run("tap button 4"));
@@ -36,7 +38,7 @@ namespace MiveRex.WinLssInventory.Tests
             Assert.Contains("page: QuickInventorySearchPage", back);
             Assert.Contains("label: 1\n", back.Replace("\r", ""));
             var line = Assert.Single(OpenCount(app).Items);
-            Assert.Equal(1002, line.Row.StockId);
+            Assert.Equal(1001, line.Row.StockId);
             Assert.Equal(2m, line.InStock);
             Assert.Contains("page: ReviewDosagePage", app.Run("tap Materiál bol už zaevidovaný"));
         }

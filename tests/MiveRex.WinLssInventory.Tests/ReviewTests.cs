@@ -29,6 +29,7 @@ namespace MiveRex.WinLssInventory.Tests
         public void CountedRowsAreReviewedEditedAndClosedIntoTheServerStock()
         {
             using var app = RunningApp.Start();
+            app.Server.Store.Products[0].Producer = "Zentiva & Co";
             app.Login(RunningApp.StandardLogin);
             app.Run("tap Inventúra");
             foreach (var (search, row, count) in new[] { ("Para", "button 3", "7"), ("Ibal", "button 5", "4") })

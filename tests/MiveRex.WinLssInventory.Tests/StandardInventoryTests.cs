@@ -15,6 +15,8 @@ namespace MiveRex.WinLssInventory.Tests
         public void TypedSearchOpensTheLotAndItsCountIsSavedToTheServer()
         {
             using var app = RunningApp.Start();
+            // The row goes to the detail page as JSON in the route's query.
+            app.Server.Store.Products[0].Producer = "Zentiva & Co";
             app.Login(RunningApp.StandardLogin);
             Assert.Contains("page: StandardInventorySearchPage", app.Run("tap Inventúra"));
 
@@ -35,6 +37,26 @@ namespace MiveRex.WinLssInventory.Tests
             var line = Assert.Single(OpenCount(app).Items);
             Assert.Equal(1002, line.Row.StockId);
             Assert.Equal(2m, line.InStock);
+        }
+
+        [Fact]
+        public void ARefusedSaveAlertsAndStaysAndANonWholeCountLeavesOnBackUnsaved()
+        {
+            using var app = RunningApp.Start();
+            app.Login(RunningApp.StandardLogin);
+            app.Run("tap Inventúra");
+            app.Run("scan DATAMATRIX " + ParalenPA2405);
+            lock (app.Server.Store)
+            {
+                app.Server.Store.Products[0].Stock.RemoveAll(row => row.StockId == 1002);
+            }
+
+            Assert.Contains("alert: Upozornenie | Nastala chyba HTTP protokolu [ok]", app.Run("tap button 5"));
+            Assert.Contains("page: StandardInventoryItemDetailPage", app.Run("answer ok"));
+
+            app.Run("type borderEntry1 2,5");
+            Assert.Contains("page: StandardInventorySearchPage", app.Run("back"));
+            Assert.Null(OpenCount(app));
         }
 
         [Fact]

@@ -4,6 +4,7 @@ using MiveRex.WinLssInventory.Droid.Scanners;
 using MiveRex.WinLssInventory.Interfaces;
 using MiveRex.WinLssInventory.Services;
 using MiveRex.WinLssInventory.Setup;
+using Xamarin.CommunityToolkit.Helpers;
 using Xamarin.Forms;
 using Xunit;
 
@@ -25,6 +26,12 @@ namespace MiveRex.WinLssInventory.Tests
             Assert.True(app.Device.OnMainThread(() => zebra.IsReaderOpened));
 
             Assert.Contains("page: LoginScannerPage", app.Run("back"));
+
+            var language = await SetupDatabase.Current.GetItem(SetupVariables.Language);
+            language.Value = "en";
+            await SetupDatabase.Current.SaveItem(language);
+            app.Restart();
+            Assert.Equal("en", LocalizationResourceManager.Current.CurrentCulture.Name);
         }
 
         [Fact]

@@ -9,6 +9,7 @@ namespace MiveRex.WinLssInventory.Controls
     {
         public InventoryItem()
         {
+            InitializeComponent();
         }
     }
 }

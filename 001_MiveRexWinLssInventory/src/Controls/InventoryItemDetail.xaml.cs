@@ -19,6 +19,7 @@ namespace MiveRex.WinLssInventory.Controls
         /// </summary>
         public InventoryItemDetail()
         {
+            InitializeComponent();
         }
     }
 }

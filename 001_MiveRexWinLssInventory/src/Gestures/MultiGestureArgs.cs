@@ -35,11 +35,11 @@ namespace MiveRex.WinLssInventory.Gestures
     public class ReleasedGestureRecognizer : Element, IGestureRecognizer
     {
         public static readonly BindableProperty CommandProperty =
-            BindableProperty.Create(nameof(Command), typeof(ICommand), typeof(PressedGestureRecognizer),
+            BindableProperty.Create(nameof(Command), typeof(ICommand), typeof(ReleasedGestureRecognizer),
                 default(ICommand));
 
         public static readonly BindableProperty CommandParameterProperty =
-            BindableProperty.Create(nameof(CommandParameter), typeof(object), typeof(PressedGestureRecognizer),
+            BindableProperty.Create(nameof(CommandParameter), typeof(object), typeof(ReleasedGestureRecognizer),
                 default(object), BindingMode.TwoWay);
         public ICommand Command
         {

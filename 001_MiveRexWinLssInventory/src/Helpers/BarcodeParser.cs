@@ -56,14 +56,9 @@ namespace MiveRex.WinLssInventory.Helpers
                         {
                             if (string.IsNullOrEmpty(data.Lot))
                             {
-                                // The lot is taken from the start of the whole text, not just this
-                                // field. For "P12|T34", IndexOf finds "T34" at 4, so Lot becomes
+                                // The lot is this field without its T, so "P12|T34|V56" gives
                                 // "34".
-                                int start = text?.IndexOf(s) ?? -1;
-                                if (start >= 0 && start + 1 < text.Length)
-                                {
-                                    data.Lot = text.Substring(start + 1).Trim();
-                                }
+                                data.Lot = s.Substring(1).Trim();
                             }
                         }
                         else if (parts.Where(p => p.StartsWith("T", StringComparison.OrdinalIgnoreCase)).Any() == false)

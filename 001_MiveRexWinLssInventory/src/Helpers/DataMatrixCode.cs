@@ -18,8 +18,8 @@ namespace MiveRex.WinLssInventory.Helpers
         /// <summary>
         /// Reads two-character indicators from the start: 01 is a 14-character product code, 17 is
         /// a 6-character expiry kept as raw text, and 21 (serial) and 10 (lot) have variable
-        /// length. At most four fields are read. An unknown indicator stops parsing and returns
-        /// whatever was read so far.
+        /// length. At most four fields are read. An unknown indicator, or a fixed-length field cut
+        /// short at the end, stops parsing and returns whatever was read so far.
         /// </summary>
         public static DataMatrixCode ParseDataMatrix(string datamatrix)
         {
@@ -54,10 +54,10 @@ namespace MiveRex.WinLssInventory.Helpers
                     continue;
                 }
 
-                applicationIndicator = datamatrix.Substring(currentIndex, 2);
+                applicationIndicator = datamatrix.Substring(currentIndex, Math.Min(2, datamatrix.Length - currentIndex));
                 currentIndex += 2;
 
-                if (applicationIndicator== "01")
+                if (applicationIndicator== "01" && currentIndex + 14 <= datamatrix.Length)
                 {
                     Debug.WriteString("[winlss] DatamatrixCode.cs ParseDataMatrix 01 found");
                     result.ProductCode = datamatrix.Substring(currentIndex, 14);
@@ -109,7 +109,7 @@ namespace MiveRex.WinLssInventory.Helpers
                     }
                     Debug.WriteString($"[winlss] DatamatrixCode.cs ParseDataMatrix result.SerialNumber {result.SerialNumber}");
                 }
-                else if (applicationIndicator == "17")
+                else if (applicationIndicator == "17" && currentIndex + 6 <= datamatrix.Length)
                 {
                     Debug.WriteString("[winlss] DatamatrixCode.cs ParseDataMatrix 17 found");
                     result.Expiration = datamatrix.Substring(currentIndex, 6);

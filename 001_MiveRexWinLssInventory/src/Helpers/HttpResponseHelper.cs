@@ -92,7 +92,7 @@ namespace MiveRex.WinLssInventory.Helpers
 
 
         /// <summary>
-        /// A body that fails to deserialize is logged and yields the empty list created above.
+        /// A body that fails to deserialize, or is empty, is logged and yields the empty list created above.
         /// </summary>
         public static List<ServerProductResponseDataItem> ParseResponseProductDataItems(String response)
         {
@@ -100,7 +100,7 @@ namespace MiveRex.WinLssInventory.Helpers
 
             try
             {
-                itemsList = JsonConvert.DeserializeObject<List<ServerProductResponseDataItem>>(response);
+                itemsList = JsonConvert.DeserializeObject<List<ServerProductResponseDataItem>>(response) ?? itemsList;
 
                 // fix null references
                 itemsList = itemsList.Select((item) => {

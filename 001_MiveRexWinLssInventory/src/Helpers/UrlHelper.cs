@@ -8,7 +8,8 @@ namespace MiveRex.WinLssInventory.Helpers
     public class UrlHelper
     {
         /// <summary>
-        /// Appends the given query keys and values to the URI.
+        /// Appends the given query keys and values to the URI; other values than dates and times
+        /// are escaped.
         /// </summary>
         /// <param name="baseUrl">The URI to append the keys and values to.</param>
         /// <param name="path">Path that would point to some resource.</param>
@@ -47,7 +48,7 @@ namespace MiveRex.WinLssInventory.Helpers
                             queryString.AppendFormat("{0}={1:hh\\:mm\\:ss}", queryParam.Key, queryParam.Value);
                         } else
                         {
-                            queryString.Append(string.Format("{0}={1}", queryParam.Key, queryParam.Value));
+                            queryString.Append(string.Format("{0}={1}", queryParam.Key, Uri.EscapeDataString(queryParam.Value.ToString())));
                         }
                         
                     }

@@ -71,8 +71,8 @@ namespace MiveRex.WinLssInventory.Helpers
         #region Email
         public static bool IsValidEmail(object value)
         {
-            return Regex.IsMatch(
-                (string)value,
+            return value is string text && Regex.IsMatch(
+                text,
                 @"^[^@\s]+@[^@\s]+\.[^@\s]+$",
                 RegexOptions.IgnoreCase,
                 TimeSpan.FromMilliseconds(250)
@@ -83,7 +83,7 @@ namespace MiveRex.WinLssInventory.Helpers
         #region Numeric Range
         /// <summary>
         /// Bounds are inclusive. Only int, short and decimal are checked; long, double and others
-        /// fail. Decimals round to even first, so 2.5m becomes 2.
+        /// fail. Decimals are compared as they are, so 10.4m is above a max of 10.
         /// </summary>
         public static bool InRange(object value, int min, int max)
         {
@@ -91,7 +91,7 @@ namespace MiveRex.WinLssInventory.Helpers
 
             if (value is int || value is short || value is decimal)
             {
-                var number = Convert.ToInt32(value);
+                var number = Convert.ToDecimal(value);
                 isValid = number >= min && number <= max;
             }
 

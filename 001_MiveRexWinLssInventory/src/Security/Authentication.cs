@@ -49,6 +49,7 @@ namespace MiveRex.WinLssInventory.Security
             }
             catch (Exception)
             {
+                LoginPayload = null;
             }
             finally
             {
@@ -79,6 +80,7 @@ namespace MiveRex.WinLssInventory.Security
             }
             catch (Exception)
             {
+                LoginPayload = null;
             }
             finally
             {

@@ -89,13 +89,13 @@ namespace MiveRex.WinLssInventory.ViewModels
                     // open for another scan.
                     NavigationHelper.GoToPageWithoutThreadSafety("..", true);
                 }
-                // Resets the flag so later scans can navigate. If navigation throws, the catch
-                // skips this reset and the flag stays 1.
+                // Resets the flag so later scans can navigate; the catch resets it too.
                 Interlocked.Exchange(ref WinLSS.Helpers.AppSession.Instance.IsPageRedirectedNow, 0);
             }
             catch (Exception ex)
             {
                 Debug.WriteString($"[winlss] CameraItemScanViewModel.cs OnBarcodeScanned exception : {ex.Message}");
+                Interlocked.Exchange(ref WinLSS.Helpers.AppSession.Instance.IsPageRedirectedNow, 0);
             }
         }
         public bool BoxViewSpinningIconVisibility

@@ -44,15 +44,21 @@ namespace MiveRex.WinLssInventory.ViewModels
 
         public Task SwitchScanOptionButtonOnClick(SimpleButton button)
         {
-            // The setting is toggled, but the same SetCamera call and camera icon follow whichever
-            // value results.
+            // The setting is toggled, and the scanner and icon follow the new value.
             ApplicationSettings.IsCameraUsedForScanning = !ApplicationSettings.IsCameraUsedForScanning;
 
             var scanner = DependencyService.Get<IScannerManagementService>();
 
-            scanner.SetCamera();
-
-            button.Icon = ImageSource.FromFile("camera.xml");
+            if (ApplicationSettings.IsCameraUsedForScanning)
+            {
+                scanner.SetCamera();
+                button.Icon = ImageSource.FromFile("camera.xml");
+            }
+            else
+            {
+                scanner.SetScanner();
+                button.Icon = ImageSource.FromFile("scanner.xml");
+            }
 
             return Task.CompletedTask;
         }

@@ -84,9 +84,9 @@ namespace MiveRex.WinLssInventory.ViewModels
         }
 
         /// <summary>
-        /// async void: the caller cannot await it, so errors are caught here and shown as alerts.
+        /// Errors are caught here and shown as alerts.
         /// </summary>
-        private async void ProcessQRCodeScanResult(Barcode barcode)
+        private async Task ProcessQRCodeScanResult(Barcode barcode)
         {
             try
             {
@@ -155,8 +155,8 @@ namespace MiveRex.WinLssInventory.ViewModels
                     {
                         ServerLoginSuccessResponseData serverLoginSuccessResponseData = Newtonsoft.Json.JsonConvert.DeserializeObject<ServerLoginSuccessResponseData>(responseData);
 
-                        // Exact text match; any other message on HTTP success does nothing, with
-                        // no alert and no navigation.
+                        // Exact text match; any other message on HTTP success is shown as an
+                        // error.
                         if (serverLoginSuccessResponseData.Message == "Successful login")
                         {
                             WinLSS.Helpers.AppSession.Instance.Token = serverLoginSuccessResponseData.Token;
@@ -167,6 +167,11 @@ namespace MiveRex.WinLssInventory.ViewModels
 
                             //Get device information
                             string deviceString = await rest.GetDataWithApiKey(WinLSS.Helpers.AppSession.Instance.Token, "", "device", _httpRequestStatus, true);
+                            // A failed device request goes to the catch below, which alerts.
+                            if (!_httpRequestStatus.IsSuccess)
+                            {
+                                throw new Exception(deviceString);
+                            }
 
                             ServerDeviceResponseData serverDeviceResponseData = Newtonsoft.Json.JsonConvert.DeserializeObject<ServerDeviceResponseData>(deviceString);
                             Debug.WriteString($"[winlss] LoginModel.cs ProcessQRCodeScanResult anotherres  ponse {deviceString}");
@@ -208,6 +213,10 @@ namespace MiveRex.WinLssInventory.ViewModels
                             WinLSS.Helpers.AppSession.Instance.IsLoggedIn = true;
 
                             NavigationHelper.GoToPage("MainMenuPage", true);
+                        }
+                        else
+                        {
+                            CustomDisplayAlert(Properties.Resources.Error, serverLoginSuccessResponseData.Message, "ok");
                         }
                     }
                     catch (Exception ex)
@@ -290,15 +299,15 @@ namespace MiveRex.WinLssInventory.ViewModels
             {
                 var barcode = Scanner.Instance?.Barcode;
 
-                // Checked before the null check below, and barcode.BarcodeType is logged
-                // unguarded, so a null barcode throws into the catch.
+                // Checked before the null check below; a null barcode is logged as empty and gets
+                // the bad-login alert there.
                 if (AppSession.IsAlertShowing is true)
                 {                    
                     return;
                 }
                 
-                Debug.WriteString($"[winlss] LoginViewModel.cs OnBarcodeScanned invoked! {barcode.BarcodeType}");
-                Debug.WriteString($"[winlss] LoginViewModel.cs OnBarcodeScanned invoked! {barcode.Text}");
+                Debug.WriteString($"[winlss] LoginViewModel.cs OnBarcodeScanned invoked! {barcode?.BarcodeType}");
+                Debug.WriteString($"[winlss] LoginViewModel.cs OnBarcodeScanned invoked! {barcode?.Text}");
 
                 // Atomic test-and-set; a scan that arrives while processing is running is dropped.
                 if (Interlocked.Exchange(ref _isScanAlreadyRunning, 1) == 1)
@@ -335,10 +344,9 @@ namespace MiveRex.WinLssInventory.ViewModels
 
                 try
                 {
-                    // Not awaited (async void), so the finally block and the reset at the end run
-                    // while the login request is still in progress. The lock is released early and
-                    // a second scan can start a parallel login.
-                    ProcessQRCodeScanResult(barcode);
+                    // Awaited, so the lock is released only after the login has finished and a
+                    // second scan cannot start a parallel login.
+                    await ProcessQRCodeScanResult(barcode);
                 }
                 finally
                 {

@@ -216,6 +216,7 @@ namespace MiveRex.WinLssInventory.ViewModels
                     catch (Exception e)
                     {
                         Helpers.Debug.WriteString($"[winlss] MainMenuViewModel.cs CheckForUpdate Exception: {e.Message}");
+                        this.BoxViewDownloadVisibility = false;
                     }
 
                     this.BoxViewDownloadProgressBarVisibility = false;

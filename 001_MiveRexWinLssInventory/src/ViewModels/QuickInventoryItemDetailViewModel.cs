@@ -258,11 +258,11 @@ namespace MiveRex.WinLssInventory.ViewModels
                         return true;
                     }
 
-                    // Several matching products are handed back to the previous page as the raw
+                    // Several matching products are handed back to the previous page as the escaped
                     // JSON in the Content query parameter, and the flag is held at 1 only around
                     // that navigation call.
                     Interlocked.Exchange(ref AppSession.Instance.IsPageRedirectedNow, 1);
-                    NavigationHelper.GoToPageWithoutThreadSafety("..?Content=" + msg, true);
+                    NavigationHelper.GoToPageWithoutThreadSafety("..?Content=" + Uri.EscapeDataString(msg), true);
                         
                     Interlocked.Exchange(ref AppSession.Instance.IsPageRedirectedNow, 0);
                     return true;

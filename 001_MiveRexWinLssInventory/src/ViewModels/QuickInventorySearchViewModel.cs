@@ -110,9 +110,9 @@ namespace MiveRex.WinLssInventory.ViewModels
         {
             Debug.WriteString("[winlss] QuickInventorySearchViewModel.cs OnItemReleased " + inventoryItemModel.ItemName);
 
-            // The JSON detail string goes into the query, where the detail page reads it as
-            // Content.
-            NavigationHelper.GoToPage("QuickInventoryItemDetailPage?Content=" + inventoryItemModel.ConfirmSendPageDetailString, true);
+            // The JSON detail string goes escaped into the query, where the detail page reads it
+            // as Content.
+            NavigationHelper.GoToPage("QuickInventoryItemDetailPage?Content=" + Uri.EscapeDataString(inventoryItemModel.ConfirmSendPageDetailString), true);
             return Task.CompletedTask;
         }
 
@@ -364,12 +364,16 @@ namespace MiveRex.WinLssInventory.ViewModels
                     }
                 }
 
-                // The clear runs on the current thread, while the adds are sent to the main
-                // thread.
-                SuggestionsItemSource.Clear();
+                // A newer text has been typed meanwhile; its own request fills the list.
+                if (Strings.RemoveDiacritics(entry1.Text) != newText2)
+                {
+                    return;
+                }
 
+                // The clear and the adds run together on the main thread, so batches never mix.
                 Shell.Current.Dispatcher.BeginInvokeOnMainThread(async () =>
                 {
+                    SuggestionsItemSource.Clear();
                     for (int i = 0; i < newItems.Count; i++)
                     {
                         SuggestionsItemSource.Add(newItems[i]);
@@ -426,11 +430,10 @@ namespace MiveRex.WinLssInventory.ViewModels
 
                         DateTime najskorsiDatumExspiracie = DateTime.MinValue;
 
-                        // A date that cannot be parsed is skipped. Of the parsable dates, only one
-                        // later than the running value replaces the chosen item. The first parsed
-                        // date only seeds the running value, so when it is also the latest, the
-                        // chosen item stays null and the fallback below uses the first item of the
-                        // pair.
+                        // A date that cannot be parsed is skipped. Of the parsable dates, the first
+                        // and then each one earlier than the running value replaces the chosen
+                        // item. With no parsable date the fallback below uses the first item of
+                        // the pair.
                         foreach (var item12 in items1)
                         {
                             try
@@ -446,9 +449,10 @@ namespace MiveRex.WinLssInventory.ViewModels
                                     if (najskorsiDatumExspiracie == DateTime.MinValue)
                                     {
                                         najskorsiDatumExspiracie = parsedDate;
+                                        serverProductResponseDataItemNajskorsiDatumExspiracie = item12;
                                     }
 
-                                    if (parsedDate > najskorsiDatumExspiracie)
+                                    if (parsedDate < najskorsiDatumExspiracie)
                                     {
                                         najskorsiDatumExspiracie = parsedDate;
                                         serverProductResponseDataItemNajskorsiDatumExspiracie = item12;
@@ -626,9 +630,10 @@ namespace MiveRex.WinLssInventory.ViewModels
                             if (najskorsiDatumExspiracieDatum == DateTime.MinValue)
                             {
                                 najskorsiDatumExspiracieDatum = parsedDate;
+                                najskorsiDatumExspiracie = item;
                             }
 
-                            if (parsedDate > najskorsiDatumExspiracieDatum)
+                            if (parsedDate < najskorsiDatumExspiracieDatum)
                             {
                                 najskorsiDatumExspiracieDatum = parsedDate;
                                 najskorsiDatumExspiracie = item;
@@ -642,7 +647,7 @@ namespace MiveRex.WinLssInventory.ViewModels
 
                     if (najskorsiDatumExspiracie == null)
                     {
-                        // If no row had a later parsable date, the first row is used. The list is
+                        // If no row had a parsable date, the first row is used. The list is
                         // known to be non-empty here because one group exists.
                         najskorsiDatumExspiracie = items[0];
                     }
@@ -657,9 +662,9 @@ namespace MiveRex.WinLssInventory.ViewModels
                     var newContent = JsonConvert.SerializeObject(najskorsiDatumExspiracie);
                     Debug.WriteString("[winlss] QuickInventorySearchViewModel.cs ProcessProductsResponse GoToSingleItemPage");
                     Debug.WriteString("[winlss] QuickInventorySearchViewModel.cs ProcessProductsResponse " + newContent);
-                    // The serialized item goes raw into the query string. The Content setter of
-                    // the receiving view model unescapes it.
-                    NavigationHelper.GoToPageWithoutThreadSafety("QuickInventoryItemDetailPage?Content=" + newContent, true);
+                    // The serialized item goes escaped into the query string. The Content setter
+                    // of the receiving view model unescapes it.
+                    NavigationHelper.GoToPageWithoutThreadSafety("QuickInventoryItemDetailPage?Content=" + Uri.EscapeDataString(newContent), true);
                     Interlocked.Exchange(ref AppSession.Instance.IsPageRedirectedNow, 0);
                 }
                 else

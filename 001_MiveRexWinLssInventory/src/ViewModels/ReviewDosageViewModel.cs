@@ -46,8 +46,8 @@ namespace MiveRex.WinLssInventory.ViewModels
         public Task OnItemTouchRelease(InventoryItemModel item)
         {
             Debug.WriteString("[winlss] ConfirmSendViewModel.cs OnItemTouchRelease");
-            // The full item JSON is passed to the detail page as the Content query value.
-            NavigationHelper.GoToPage("ReviewDosageItemDetailPage?Content=" + item.ConfirmSendPageDetailString, true);
+            // The full item JSON is passed, escaped, to the detail page as the Content query value.
+            NavigationHelper.GoToPage("ReviewDosageItemDetailPage?Content=" + Uri.EscapeDataString(item.ConfirmSendPageDetailString), true);
             return Task.CompletedTask;
         }
 
@@ -291,7 +291,10 @@ namespace MiveRex.WinLssInventory.ViewModels
             SearchButtonIsVisible = true;
             // LoadItems catches its own exceptions, so the spinner is always hidden afterwards,
             // even when loading fails.
-            await Task.Run(LoadItems);
+            await LoadItems();
+            // A search made while loading snapshotted the empty list; the next one takes the
+            // loaded list.
+            InventoryItemsBackupCache = null;
             StackLayoutSpinningIconVisibility = false;
         }
         public Task OnPageDisappearing()

@@ -77,7 +77,7 @@ namespace MiveRex.WinLssInventory.ViewModels
             {
                 // Only a positive integer count asks whether to save. A zero, negative or
                 // non-numeric count leaves without posting; a non-numeric count goes through the
-                // catch, which releases the redirect flag.
+                // catch, which releases the redirect flag and leaves.
                 if (int.Parse(ItemQuantityToSave) > 0)
                 {
 
@@ -133,6 +133,7 @@ namespace MiveRex.WinLssInventory.ViewModels
             {
                 Debug.WriteString($"[winlss] ItemDetailViewModel.cs OnGoBack exception {e.Message}");
                 Interlocked.Exchange(ref WinLSS.Helpers.AppSession.Instance.IsPageRedirectedNow, 0);
+                NavigationHelper.GoToPageWithoutThreadSafety("..", true);
             }
         }
 
@@ -248,7 +249,7 @@ namespace MiveRex.WinLssInventory.ViewModels
             string responseString = "";
             bool ret = false;
 
-            responseString = await client.GetDataWithApiKey(WinLSS.Helpers.AppSession.Instance.Token, dataMatrix.ProductCode + "/" + dataMatrix.Lot + "/" + dataMatrix.Expiration, "gtin", httpStatus, false);
+            responseString = await client.GetDataWithApiKey(WinLSS.Helpers.AppSession.Instance.Token, dataMatrix.ProductCode + "/" + Uri.EscapeDataString(dataMatrix.Lot) + "/" + dataMatrix.Expiration, "gtin", httpStatus, false);
 
             if (httpStatus.IsSuccess && responseString != "[]")
             {
@@ -292,7 +293,7 @@ namespace MiveRex.WinLssInventory.ViewModels
                     // Several stock rows match, so the whole response is passed back to the
                     // previous page as the Content query. The redirect flag is held at 1 during
                     // the call so saves and the back prompt stay blocked.
-                    NavigationHelper.GoToPageWithoutThreadSafety("..?Content=" + responseString, true);
+                    NavigationHelper.GoToPageWithoutThreadSafety("..?Content=" + Uri.EscapeDataString(responseString), true);
                     Interlocked.Exchange(ref WinLSS.Helpers.AppSession.Instance.IsPageRedirectedNow, 0);
                     ret = true;
                 }
@@ -367,7 +368,7 @@ namespace MiveRex.WinLssInventory.ViewModels
                 else if (items.Count > 1)
                 {
                     Interlocked.Exchange(ref WinLSS.Helpers.AppSession.Instance.IsPageRedirectedNow, 1);
-                    NavigationHelper.GoToPageWithoutThreadSafety("..?Content=" + responseString, true);
+                    NavigationHelper.GoToPageWithoutThreadSafety("..?Content=" + Uri.EscapeDataString(responseString), true);
                     Interlocked.Exchange(ref WinLSS.Helpers.AppSession.Instance.IsPageRedirectedNow, 0);
                     ret =  true;
                 }
@@ -436,8 +437,13 @@ namespace MiveRex.WinLssInventory.ViewModels
             return ret;
         }
 
-        private async Task SaveNewItemQuantityContinue(bool updateDosageItemCount = true)
+        /// <summary>
+        /// Returns whether the count was saved; a failed or unreadable save shows the HTTP error
+        /// alert.
+        /// </summary>
+        private async Task<bool> SaveNewItemQuantityContinue(bool updateDosageItemCount = true)
         {
+            bool saved = false;
             try
             {
                 var client = new HttpHelper();
@@ -458,8 +464,7 @@ namespace MiveRex.WinLssInventory.ViewModels
 
                 var status = new OptionalParam<bool>();
                 var responseString = await client.PostDataApiWithKey(WinLSS.Helpers.AppSession.Instance.Token, jsonData, "dosage", status);
-                    
-            
+                saved = status.IsSuccess;
                 // The response is parsed only when the caller wants the counter refreshed. Every
                 // caller in this class uses the default, true.
                 if (updateDosageItemCount)
@@ -468,7 +473,8 @@ namespace MiveRex.WinLssInventory.ViewModels
                     Debug.WriteString($"[winlss] ItemDetailViewModel.cs SaveNewItemQuantityContinue PutDataWithApiKey response {responseString}");
                     // Only this exact message counts as saved. Any other text leaves the counter
                     // and the list mark unchanged.
-                    if (jsonResponse.Message == "Successfully saved")
+                    saved = jsonResponse?.Message == "Successfully saved";
+                    if (saved)
                     {
                         Debug.WriteString($"[winlss] ItemDetailViewModel.cs SaveNewItemQuantityContinue jsonResponse.Message == Successfully saved continuing with UpdateDosageItemCountInUpRightCorner");
                         await UpdateDosageItemCountInUpRightCorner();
@@ -490,7 +496,14 @@ namespace MiveRex.WinLssInventory.ViewModels
             catch (Exception e)
             {
                 Debug.WriteString($"[winlss] ItemDetailViewModel.cs SaveNewItemQuantity Exception {e.Message}");
+                saved = false;
             }
+
+            if (!saved)
+            {
+                Alerts.DisplayHttpErrorAlert();
+            }
+            return saved;
         }
 
         private async Task SaveNewItemQuantity(Barcode newScannedBarcode = null)
@@ -529,10 +542,13 @@ namespace MiveRex.WinLssInventory.ViewModels
                 }
                 else
                 {
-                    await SaveNewItemQuantityContinue();
-                    // Without a scan the save ends the visit and returns to the list. With a scan
-                    // the page stays open showing the newly loaded product.
-                    NavigationHelper.GoToPageWithoutThreadSafety("..", true);
+                    // Without a scan a save ends the visit and returns to the list; a failed save
+                    // stays on the page. With a scan the page stays open showing the newly loaded
+                    // product.
+                    if (await SaveNewItemQuantityContinue())
+                    {
+                        NavigationHelper.GoToPageWithoutThreadSafety("..", true);
+                    }
                 }
             }
             catch (Exception e)

@@ -330,7 +330,7 @@ namespace MiveRex.WinLssInventory.ViewModels
                     // filtered again below.
                     if (ApplicationSettings.IsHideZeroQuantitytItemsActive)
                     {
-                        responseString = await httpHelper.GetDataWithApiKey(WinLSS.Helpers.AppSession.Instance.Token, searchValue, $"product/{searchValue}/instock", httpStatus, true);
+                        responseString = await httpHelper.GetDataWithApiKey(WinLSS.Helpers.AppSession.Instance.Token, searchValue, $"product/{Uri.EscapeDataString(searchValue)}/instock", httpStatus, true);
                     }
                     else
                     {
@@ -366,11 +366,17 @@ namespace MiveRex.WinLssInventory.ViewModels
                     }
                 }
 
-                // The list is emptied here but refilled on the main thread, so the old suggestions
-                // vanish before the new ones are added.
-                SuggestionsItemSource.Clear();
+                // A newer text has been typed meanwhile; its own request fills the list.
+                if (entry1.Text.RemoveDiacritics() != searchValue)
+                {
+                    return;
+                }
+
+                // The list is emptied and refilled together on the main thread, so batches never
+                // mix.
                 Shell.Current.Dispatcher.BeginInvokeOnMainThread(async () =>
                 {
+                    SuggestionsItemSource.Clear();
                     for (int i = 0; i < newItems.Count; i++)
                     {
                         SuggestionsItemSource.Add(newItems[i]);
@@ -539,7 +545,7 @@ namespace MiveRex.WinLssInventory.ViewModels
 
                 // The row's JSON is passed in the route query; its Content property receives it on
                 // the detail page.
-                NavigationHelper.GoToPageWithoutThreadSafety($"StandardInventoryItemDetailPage?Content={inventoryItemDetailModel.ItemDataInJsonStringFormat}");
+                NavigationHelper.GoToPageWithoutThreadSafety($"StandardInventoryItemDetailPage?Content={Uri.EscapeDataString(inventoryItemDetailModel.ItemDataInJsonStringFormat)}");
                 // The lock is released on both the normal and the exception path so one failure
                 // cannot block every later tap.
                 Interlocked.Exchange(ref WinLSS.Helpers.AppSession.Instance.IsPageRedirectedNow, 0);
@@ -598,11 +604,11 @@ namespace MiveRex.WinLssInventory.ViewModels
                 }
                 else if (items.Count == 1)
                 {
-                    // A single row is sent whole as JSON in the route query.
+                    // A single row is sent whole as escaped JSON in the route query.
                     var serverResponseDataItemAsString = JsonConvert.SerializeObject(items[0]);
                     Helpers.Debug.WriteString("[winlss] InventorySearchViewModel.cs ProcessItemsResponseData GoToSingleItemPage");
                     Helpers.Debug.WriteString("[winlss] InventorySearchViewModel.cs ProcessItemsResponseData " + serverResponseDataItemAsString);
-                    NavigationHelper.GoToPage($"StandardInventoryItemDetailPage?Content={serverResponseDataItemAsString}");
+                    NavigationHelper.GoToPage($"StandardInventoryItemDetailPage?Content={Uri.EscapeDataString(serverResponseDataItemAsString)}");
                 }
                 else
                 {
@@ -825,7 +831,7 @@ namespace MiveRex.WinLssInventory.ViewModels
                 // suggestion list offered.
                 if (ApplicationSettings.IsHideZeroQuantitytItemsActive)
                 {
-                    responseString = await httpHelper.GetDataWithApiKey(WinLSS.Helpers.AppSession.Instance.Token, searchValue, $"product/{searchValue}/instock", httpStatus, true);
+                    responseString = await httpHelper.GetDataWithApiKey(WinLSS.Helpers.AppSession.Instance.Token, searchValue, $"product/{Uri.EscapeDataString(searchValue)}/instock", httpStatus, true);
                 }
                 else
                 {

@@ -77,8 +77,8 @@ namespace MiveRex.WinLssInventory.ViewModels
                                 Debug.WriteString("[winlss] SystemManagementDevicesViewModel CloneDevice device/steal result " + responseString);
                                 var PointsResponse = JsonConvert.DeserializeObject<DeviceStealResponseData>(responseString);
                                 // Success is recognised only by this exact message text; any other
-                                // message, or a null response object, shows nothing to the user.
-                                if (PointsResponse.Message == "Successfully changed")
+                                // message, or a failed request, is shown as an error.
+                                if (PointsResponse?.Message == "Successfully changed")
                                 {
                                     Shell.Current.Dispatcher.BeginInvokeOnMainThread(async () =>
                                     {
@@ -103,10 +103,15 @@ namespace MiveRex.WinLssInventory.ViewModels
                                             "ok");
                                     });
                                 }
+                                else
+                                {
+                                    await Application.Current.MainPage.DisplayAlert(Properties.Resources.Error, PointsResponse?.Message ?? responseString, "ok");
+                                }
                             }
                             catch (Exception e)
                             {
                                 Debug.WriteString("[winlss] SystemManagementDevicesViewModel CloneDevice " + e.Message);
+                                await Application.Current.MainPage.DisplayAlert(Properties.Resources.Error, e.Message, "ok");
                             }
                         }
                         else
@@ -184,11 +189,11 @@ namespace MiveRex.WinLssInventory.ViewModels
                         DeviceItems.Add(item);
                     }
                 }
-                // Only reached on success; after an exception the spinner stays visible.
                 StackLayoutSpinningIconVisibility = false;
             } catch(Exception e)
             {
                 Debug.WriteString("[winlss] SystemManagementDevicesViewModel.cs OnPageAppearing Exception " + e.Message);
+                StackLayoutSpinningIconVisibility = false;
             }
         }
         #endregion

@@ -87,8 +87,8 @@ namespace MiveRex.WinLssInventory.ViewModels
                     return;
                 }
 
-                // Each GetItem result is used without a null check, so a missing row throws, skips
-                // the later saves and leaves IsPageRedirectedNow at 1.
+                // Each GetItem result is used without a null check, so a missing row throws and
+                // skips the later saves; the catch releases IsPageRedirectedNow.
                 SetupItem item = null;
                 int id = 0;
 
@@ -126,6 +126,7 @@ namespace MiveRex.WinLssInventory.ViewModels
             } catch(Exception e)
             {
                 Debug.WriteString("[winlss] SystemManagementSettingsViewModel.cs GoBack " + e.Message);
+                Interlocked.Exchange(ref AppSession.Instance.IsPageRedirectedNow, 0);
             }
         }
         #endregion

@@ -25,7 +25,7 @@ namespace MiveRex.WinLssInventory.Views
            
             // The camera button is hidden when camera scanning is off. This runs outside the try,
             // so it still applies if InitializeComponent fails after creating the button.
-            if (!ApplicationSettings.IsCameraUsedForScanning)
+            if (!ApplicationSettings.IsCameraUsedForScanning && goToCameraScanPageButton != null)
                 goToCameraScanPageButton.IsVisible = false;            
         }
     }

@@ -25,7 +25,7 @@ namespace MiveRex.WinLssInventory.Views
             }
             // Runs after the try block, so the camera setting applies even when setup above
             // throws.
-            if (!ApplicationSettings.IsCameraUsedForScanning)
+            if (!ApplicationSettings.IsCameraUsedForScanning && goToCameraScanPageButton != null)
                 goToCameraScanPageButton.IsVisible = false;
         }
     }

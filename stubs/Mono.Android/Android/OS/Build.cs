@@ -16,6 +16,7 @@ namespace Android.OS
     public enum BuildVersionCodes
     {
         M = 23,
+        N = 24,
         R = 30
     }
 }

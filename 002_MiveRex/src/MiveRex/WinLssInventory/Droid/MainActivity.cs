@@ -42,8 +42,8 @@ namespace MiveRex.WinLssInventory.Droid
         public MainActivity()
         {
             // Logging is turned off before any code that writes log lines runs.
-            Debug.IsLoggingEnabled = false;
-            Debug.IsRemoteLoggingEnabled = false;
+            Helpers.Debug.IsLoggingEnabled = false;
+            Helpers.Debug.IsRemoteLoggingEnabled = false;
         }
         /// <summary>
         /// Returns false only for a missing package; any other lookup failure is rethrown.
@@ -304,9 +304,10 @@ namespace MiveRex.WinLssInventory.Droid
                     isScannedPaused = false;
                 }
             }
-            catch (Exception)
+            catch (Exception e)
             {
-                Helpers.Debug.WriteString($"[winlss] MainActivity.cs OnResume works");
+                // The pause flag stays set, so the next resume sets the reader up again.
+                Helpers.Debug.WriteString($"[winlss] MainActivity.cs OnResume Exception {e.Message}");
             }
         }
 

@@ -13,6 +13,8 @@ namespace MiveRex.WinLssInventory.Droid
     [Activity(Theme = "@style/Atom.Splash", MainLauncher = true, NoHistory = true)]
     public class SplashActivity : AppCompatActivity
     {
+        Task startupWork;
+
         public override void OnCreate(Bundle savedInstanceState, PersistableBundle persistentState)
         {
             base.OnCreate(savedInstanceState, persistentState);
@@ -28,10 +30,12 @@ namespace MiveRex.WinLssInventory.Droid
         {
             Helpers.Debug.WriteString("[winlss] SplashActivity.cs OnResume");
             base.OnResume();
-            // The startup task starts on every OnResume, so each resume while the splash is
-            // visible queues another MainActivity start.
-            Task startupWork = new Task(() => { SimulateStartup(); });
-            startupWork.Start();
+            // The startup task starts on the first OnResume only, so MainActivity is started once.
+            if (startupWork == null)
+            {
+                startupWork = new Task(() => { SimulateStartup(); });
+                startupWork.Start();
+            }
         }
         // Prevent the back button from canceling the startup process
         public override void OnBackPressed() { }

@@ -39,7 +39,7 @@ namespace Melralin.Atom.Droid.Native
             try
             {
                 // A player is only reused while a sound is still playing; SetDataSource on a
-                // player that already holds a source throws, and the catch then drops it.
+                // player that already holds a source throws, and the catch then releases it.
                 if (player == null)
                 {
                     player = new MediaPlayer();
@@ -47,8 +47,10 @@ namespace Melralin.Atom.Droid.Native
 
                 if (player != null)
                 {
-                    var fd = Application.Context.Assets.OpenFd(fileName);
-                    player.SetDataSource(fd.FileDescriptor, fd.StartOffset, fd.Length);
+                    using (var fd = Application.Context.Assets.OpenFd(fileName))
+                    {
+                        player.SetDataSource(fd.FileDescriptor, fd.StartOffset, fd.Length);
+                    }
                     // Subscribed after the data source is set, so a failure on open or set leaves
                     // no handler on this player.
                     player.Completion += OnCompletion;
@@ -59,7 +61,8 @@ namespace Melralin.Atom.Droid.Native
             }
             catch (Exception)
             {
-                // The player is dropped without Release, and the next call creates a new one.
+                // The player is released, and the next call creates a new one.
+                player?.Release();
                 player = null;
             }
         }

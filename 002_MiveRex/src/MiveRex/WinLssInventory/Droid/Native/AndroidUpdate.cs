@@ -63,7 +63,7 @@ namespace MiveRex.WinLssInventory.Droid.Native
                 // Install it
                 Intent intent = new Intent(Intent.ActionView);
                 Android.Net.Uri ApkPath = null;
-                if ((int)Android.OS.Build.VERSION.SdkInt < (int)Android.OS.BuildVersionCodes.M)
+                if ((int)Android.OS.Build.VERSION.SdkInt < (int)Android.OS.BuildVersionCodes.N)
                 {
                     ApkPath = Android.Net.Uri.FromFile(new Java.IO.File(fileName));
                 }

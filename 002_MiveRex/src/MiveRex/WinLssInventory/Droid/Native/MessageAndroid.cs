@@ -12,7 +12,7 @@ namespace MiveRex.WinLssInventory.Droid.Native
         {
             // The message and colours are inserted into HTML unescaped, so markup characters in
             // them are parsed as HTML. The colours must be values the font tag accepts.
-            Android.Text.ISpanned htmlFormattedString = HtmlCompat.FromHtml($"<font color='{foreColor}'>{message}</font>", HtmlCompat.FromHtmlOptionUseCssColors);
+            Android.Text.ISpanned htmlFormattedString = HtmlCompat.FromHtml($"<span style='background-color:{backColor}'><font color='{foreColor}'>{message}</font></span>", HtmlCompat.FromHtmlOptionUseCssColors);
            
             Toast.MakeText(Android.App.Application.Context, htmlFormattedString,
                ToastLength.Short).Show();

@@ -16,7 +16,7 @@ namespace MiveRex.WinLssInventory.Droid.Scanners
 
         public BarcodeReader BarcodeReader { get; private set; }
 
-        public bool IsReaderOpened
+        public override bool IsReaderOpened
         {
             get { return this.BarcodeReader?.IsReaderOpened ?? false; }
         }
@@ -31,8 +31,7 @@ namespace MiveRex.WinLssInventory.Droid.Scanners
 
         public override void Use(string name = null)
         {
-            // With no connected readers, BarcodeReader stays null and the null-conditional calls
-            // below return null tasks instead of throwing.
+            // With no connected readers, BarcodeReader stays null and the calls below do nothing.
             if (this.ConnectedReaders != null && this.ConnectedReaders.Count > 0)
             {
                 if (string.IsNullOrEmpty(name))
@@ -48,27 +47,39 @@ namespace MiveRex.WinLssInventory.Droid.Scanners
 
         public override Task OpenReaderAsync()
         {
-          return  this.BarcodeReader?.OpenAsync();
+          return  this.BarcodeReader?.OpenAsync() ?? Task.CompletedTask;
         }
 
-        public override Task EnableReaderAsync(bool enabled = false)
+        public override async Task EnableReaderAsync(bool enabled = false)
         {
-            Task<BarcodeReader.Result> t = this.BarcodeReader?.EnableAsync(true);
-            // The base call raises Scanner.Instance.Ready right away, without waiting for the
-            // enable result.
-            return base.EnableReaderAsync(enabled);
+            if (this.BarcodeReader != null)
+            {
+                await this.BarcodeReader.EnableAsync(enabled);
+            }
+            // The base call raises Scanner.Instance.Ready once the reader is set.
+            await base.EnableReaderAsync(enabled);
         }
 
         public override Task CloseReaderAsync()
         {
-            return this.BarcodeReader.CloseAsync();
+            return this.BarcodeReader?.CloseAsync() ?? Task.CompletedTask;
         }
 
         public async void Dispose()
         {
-            await this.BarcodeReader.CloseAsync();
-            this.BarcodeReader.Dispose();
-            this.BarcodeReader = null;
+            // async void: a failure is logged here, as no caller can observe it.
+            try
+            {
+                if (this.BarcodeReader == null)
+                    return;
+                await this.BarcodeReader.CloseAsync();
+                this.BarcodeReader.Dispose();
+                this.BarcodeReader = null;
+            }
+            catch (System.Exception e)
+            {
+                Helpers.Debug.WriteString("[winlss] HoneywellScanner.cs Dispose exception " + e.Message);
+            }
         }
         #region Events
 

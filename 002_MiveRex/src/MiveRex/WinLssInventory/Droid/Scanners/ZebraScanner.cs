@@ -111,6 +111,9 @@ namespace MiveRex.WinLssInventory.Droid.Scanners
 
         public override Task OpenReaderAsync()
         {
+            // Use found no reader: there is nothing to open.
+            if (this.scanner == null)
+                return Task.CompletedTask;
             this.scanner.Data += OnScanReceived;
             this.scanner.Status += OnStatusChanged;
             // Hard trigger: a read completes only while the physical trigger is pressed.
@@ -159,7 +162,7 @@ namespace MiveRex.WinLssInventory.Droid.Scanners
 
         public override Task EnableReaderAsync(bool enabled = false)
         {
-            this.scanner.Enable();
+            this.scanner?.Enable();
             return base.EnableReaderAsync(enabled);
         }
 
