@@ -105,13 +105,13 @@ namespace MiveRex.WinLssInventory.ViewModels
                                 }
                                 else
                                 {
-                                    await Application.Current.MainPage.DisplayAlert(Properties.Resources.Error, PointsResponse?.Message ?? responseString, "ok");
+                                    Alerts.DisplayHttpErrorAlert();
                                 }
                             }
                             catch (Exception e)
                             {
                                 Debug.WriteString("[winlss] SystemManagementDevicesViewModel CloneDevice " + e.Message);
-                                await Application.Current.MainPage.DisplayAlert(Properties.Resources.Error, e.Message, "ok");
+                                Alerts.DisplayHttpErrorAlert();
                             }
                         }
                         else
