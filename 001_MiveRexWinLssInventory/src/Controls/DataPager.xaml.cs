@@ -72,7 +72,7 @@ namespace MiveRex.WinLssInventory.Controls
             get
             {
                 // Rounds up partial pages, e.g. 45 items at 20 per page gives 3 pages.
-                return (int)Math.Round(Math.Ceiling((double)TotalCount / PageSize));
+                return (int)Math.Ceiling((double)TotalCount / PageSize);
             }
         }
         public int PageSize
@@ -195,7 +195,7 @@ namespace MiveRex.WinLssInventory.Controls
             }
 
             int half = MaxButtonsCount - 2;
-            int start = (int)Math.Round(Math.Floor(half - 0.5));
+            int start = (int)Math.Floor(half - 0.5);
             int end = half - 1 - start;
 
             // Near the start, show the first half+2 pages, a gap, and the last page.
@@ -262,7 +262,7 @@ namespace MiveRex.WinLssInventory.Controls
             {
                 // When the pager is not always shown, it is hidden unless there is more than one
                 // page.
-                this.IsVisible = (PagesCount > 1) ? true : false;
+                this.IsVisible = PagesCount > 1;
             }
         }
         private void Button_Clicked(object sender, EventArgs e)

@@ -21,7 +21,7 @@ namespace MiveRex.WinLssInventory.Controls
         /// Adding the SearchBarControl control into the page layout so it will be above the other controls
         /// </summary>
         /// <param name="parentPage"></param>
-        public void Foo(ContentPage parentPage)
+        public void BringToFront(ContentPage parentPage)
         {
             // Only the grid held in the page's private instance field named "rootGrid1" is used; a
             // page without that field leaves the z-order unchanged and only logs a message.
@@ -65,7 +65,6 @@ namespace MiveRex.WinLssInventory.Controls
 
                 SearchEntry = entry1;
 
-                var xxx = Parent;
             }
             catch (Exception ex)
             {

@@ -141,16 +141,16 @@ namespace MiveRex.WinLssInventory.Controls
             // Columns with sorting explicitly turned off are skipped even if they still carry a
             // sort order.
             List<GridColumn> sortedColumns = Columns.Where(c => (c.AllowSort == DefaultBoolean.True || c.AllowSort == DefaultBoolean.Default) && c.SortOrder != ColumnSortOrder.None).OrderBy(c => c.SortIndex).ToList();
-            foreach (GridColumn columns in sortedColumns)
+            foreach (GridColumn column in sortedColumns)
             {
                 // A column that is not an ICustomColumn, or has no SerializedField, contributes
                 // its FieldName.
-                string fieldName = (columns as ICustomColumn)?.SerializedField ?? columns.FieldName;
+                string fieldName = (column as ICustomColumn)?.SerializedField ?? column.FieldName;
                 if (sortExpression.Length > 0)
                 {
                     sortExpression.Append(",");
                 }
-                sortExpression.AppendFormat("{0}{1}", SortOrderDirection(columns.SortOrder), fieldName);
+                sortExpression.AppendFormat("{0}{1}", SortOrderDirection(column.SortOrder), fieldName);
             }
             SortExpression = sortExpression.ToString();
             if (SortCommand != null)
@@ -216,19 +216,19 @@ namespace MiveRex.WinLssInventory.Controls
         {
             List<MiveRex.WinLssInventory.Models.Filter> filters = new List<MiveRex.WinLssInventory.Models.Filter>();
             List<GridColumn> filterColumns = Columns.Where(c => c.AllowAutoFilter).ToList();
-            foreach (GridColumn columns in filterColumns)
+            foreach (GridColumn column in filterColumns)
             {
-                string value = GetFilterValue(columns);
+                string value = GetFilterValue(column);
                 // A null value means the column has no active filter and is left out of the
                 // request.
                 if (value != null)
                 {
-                    var fieldName = (columns as ICustomColumn)?.SerializedField ?? columns.FieldName;
+                    var fieldName = (column as ICustomColumn)?.SerializedField ?? column.FieldName;
                     MiveRex.WinLssInventory.Models.Filter filter = new MiveRex.WinLssInventory.Models.Filter();
                     filter.FieldName = fieldName;
-                    filter.FilterType = GetFilterType(columns);
-                    filter.DataType = GetFilterDataType(columns);
-                    filter.Parameters = GetFilterParam(columns);
+                    filter.FilterType = GetFilterType(column);
+                    filter.DataType = GetFilterDataType(column);
+                    filter.Parameters = GetFilterParam(column);
                     filter.Value = value;
                     filters.Add(filter);
                 }

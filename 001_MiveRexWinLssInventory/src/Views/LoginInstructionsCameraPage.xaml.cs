@@ -1,4 +1,3 @@
-using MiveRex.WinLssInventory.Helpers;
 using Xamarin.Forms.Xaml;
 
 namespace MiveRex.WinLssInventory.Views
@@ -11,7 +10,6 @@ namespace MiveRex.WinLssInventory.Views
             // Builds the XAML tree, which also creates the view model and wires the Appearing
             // command.
             this.InitializeComponent();
-            var isDevBuild = ApplicationSettings.IsDeveloperBuild;
         }
     }
 }

@@ -12,11 +12,11 @@ namespace MiveRex.WinLssInventory.Views
     {        
         public QuickInventorySearchPage()
         {
-            // A failure while loading the XAML or in Foo is only logged, so the page still opens.
+            // A failure while loading the XAML or in BringToFront is only logged, so the page still opens.
             try
             {               
                 InitializeComponent();
-                this.searchBarControl1.Foo(this);
+                this.searchBarControl1.BringToFront(this);
             }
             catch (Exception ex)
             {

@@ -17,7 +17,7 @@ namespace MiveRex.WinLssInventory.Views
             {
                 InitializeComponent();
                 // Must follow InitializeComponent, which creates searchBarControl1.
-                searchBarControl1.Foo(this);
+                searchBarControl1.BringToFront(this);
             }
             catch (Exception ex)
             {

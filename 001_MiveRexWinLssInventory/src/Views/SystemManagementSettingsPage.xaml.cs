@@ -1,4 +1,3 @@
-using MiveRex.WinLssInventory.Helpers;
 using MiveRex.WinLssInventory.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -13,11 +12,6 @@ namespace MiveRex.WinLssInventory.Views
             // Builds the XAML, which also creates the view model as BindingContext, so bindings
             // and named elements exist only after this call.
             InitializeComponent();
-
-            if (ApplicationSettings.IsDeveloperBuild)
-            {
-                bool OnlyCamera = ApplicationSettings.OnlyCameraAvailableForScanning;
-            }
         }
     }
 }
