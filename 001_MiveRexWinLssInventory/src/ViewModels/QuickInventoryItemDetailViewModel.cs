@@ -167,7 +167,7 @@ namespace MiveRex.WinLssInventory.ViewModels
             {
                 // The sum is written into the first item, which becomes the shown product; the
                 // caller guarantees the list is not empty.
-                items[0].Quantity = items.Sum((ServerProductResponseDataItem item1) => item1.Quantity);
+                items[0].Quantity = items.Sum(item => item.Quantity);
                 string ItemDataInJsonStringFormat = JsonConvert.SerializeObject(items[0]);
                 Helpers.Debug.WriteString("[winlss] ItemDetailViewModel.cs ProcessProductsResponseAsSingleProduct " + ItemDataInJsonStringFormat);
                 Shell.Current.Dispatcher.BeginInvokeOnMainThread(async () =>
@@ -218,7 +218,7 @@ namespace MiveRex.WinLssInventory.ViewModels
             {
                 Helpers.Debug.WriteString("[winlss] ItemDetailViewModel.cs ProcessNewlyScannedBarcode 1 3");
                 List<ServerProductResponseDataItem> deserializedProduct = JsonConvert.DeserializeObject<List<ServerProductResponseDataItem>>(msg);
-                deserializedProduct = deserializedProduct.Select((ServerProductResponseDataItem item) =>
+                deserializedProduct = deserializedProduct.Select(item =>
                 {
                     // A missing expiration becomes an empty string so the serialized product does
                     // not carry null into the Content setter.
@@ -234,15 +234,15 @@ namespace MiveRex.WinLssInventory.ViewModels
                 // Item0Count alert rather than the unknown code alert.
                 if (ApplicationSettings.IsHideZeroQuantitytItemsActive)
                 {
-                    deserializedProduct = deserializedProduct.Where((ServerProductResponseDataItem x) => x.Quantity > 0).ToList();
+                    deserializedProduct = deserializedProduct.Where(x => x.Quantity > 0).ToList();
                 }
 
 
                 if (deserializedProduct.Count > 0)
                 {
                     Dictionary<int, List<int>> productGroupByCardId = (from item in deserializedProduct
-                                                                       group item by item.LssCardId into @group
-                                                                       select @group).ToDictionary((IGrouping<int, ServerProductResponseDataItem> group) => group.Key, (IGrouping<int, ServerProductResponseDataItem> group) => (from item in @group
+                                                                       group item by item.LssCardId into cardGroup
+                                                                       select cardGroup).ToDictionary(cardGroup => cardGroup.Key, cardGroup => (from item in cardGroup
                                                                                                                                                                                                                     select item.StockNo).Distinct().ToList());
 
                     // One card id with one distinct stock number is treated as a single product,
@@ -348,7 +348,7 @@ namespace MiveRex.WinLssInventory.ViewModels
             {
 
                 HttpHelper httpHelper = new HttpHelper();
-                DosageItemPost[] data = new DosageItemPost[1]
+                DosageItemPost[] data = new DosageItemPost[]
                 {
                                     new DosageItemPost
                                     {
@@ -528,19 +528,19 @@ namespace MiveRex.WinLssInventory.ViewModels
                     this.ItemProducer = item.Producer;
                     // Prices use two decimals with a dot whatever the culture, for example 12.5
                     // shows as "12.50".
-                    this.ItemPurchasePrice = item.PurchasePrice.ToString(string.Format("F{0}", 2)).Replace(",", ".");
-                    this.ItemSalePrice = item.SalePrice.ToString(string.Format("F{0}", 2)).Replace(",", ".");
+                    this.ItemPurchasePrice = item.PurchasePrice.ToString("F2").Replace(",", ".");
+                    this.ItemSalePrice = item.SalePrice.ToString("F2").Replace(",", ".");
 
                     if (item.Expiration != null)
                     {
-                        DateTime result2;
-                        if (DateTime.TryParse(item.Expiration, out result2))
+                        DateTime expirationDate;
+                        if (DateTime.TryParse(item.Expiration, out expirationDate))
                         {
-                            Helpers.Debug.WriteString(string.Format("[winlss] ItemDetailViewModel.cs parsed date: {0}", result2));
+                            Helpers.Debug.WriteString(string.Format("[winlss] ItemDetailViewModel.cs parsed date: {0}", expirationDate));
                             // A parseable date shows as month and two digit year, for example
                             // 2025-03-31 becomes "03/25"; otherwise the raw text is shown with
                             // dots turned into slashes.
-                            this.ItemExpirationDate = result2.ToString("MM/yy").Replace(".", "/");
+                            this.ItemExpirationDate = expirationDate.ToString("MM/yy").Replace(".", "/");
                         }
                         else
                         {
@@ -564,7 +564,7 @@ namespace MiveRex.WinLssInventory.ViewModels
                     }
                     // Hiding the count of all items also forces a starting count of 1 and drops
                     // the piece count from the stock label.
-                    this.ItemQuantityToSave = (ApplicationSettings.IsHideCountOfAllItemsActive) ? ("1") : (item.Quantity.ToString());
+                    this.ItemQuantityToSave = ApplicationSettings.IsHideCountOfAllItemsActive ? "1" : item.Quantity.ToString();
                     if (ApplicationSettings.IsHideCountOfAllItemsActive)
                     {
                         this.StockNo = "Sklad č. " + item.StockNo.ToString();

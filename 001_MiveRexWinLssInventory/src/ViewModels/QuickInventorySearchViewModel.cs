@@ -311,9 +311,9 @@ namespace MiveRex.WinLssInventory.ViewModels
                 Debug.WriteString($"[winlss] QuickInventorySearchViewModel.cs OnSearchBarTextChanged this.SuggestionsItemSource.Count {SuggestionsItemSource.Count}");
                 // Diacritics are removed before querying, so the server sees the same spelling
                 // whether or not accents are typed.
-                var newText2 = Strings.RemoveDiacritics(entry1.Text);
+                var searchValue = Strings.RemoveDiacritics(entry1.Text);
 
-                if (newText2.Length == 0)
+                if (searchValue.Length == 0)
                 {
                     IsCancelSearchButtonVisible = false;
                 }
@@ -326,11 +326,11 @@ namespace MiveRex.WinLssInventory.ViewModels
 
                 // Empty text sends no request. It only clears the suggestions and collapses the
                 // list to height 0.
-                if (newText2 != "")
+                if (searchValue != "")
                 {
                     var http = new HttpHelper();
                     var httpStatus = new OptionalParam<bool>();
-                    var response = await http.GetDataWithApiKey(AppSession.Instance.Token, newText2, "product", httpStatus, true);
+                    var response = await http.GetDataWithApiKey(AppSession.Instance.Token, searchValue, "product", httpStatus, true);
 
                     if (httpStatus.IsSuccess)
                     {
@@ -365,7 +365,7 @@ namespace MiveRex.WinLssInventory.ViewModels
                 }
 
                 // A newer text has been typed meanwhile; its own request fills the list.
-                if (Strings.RemoveDiacritics(entry1.Text) != newText2)
+                if (Strings.RemoveDiacritics(entry1.Text) != searchValue)
                 {
                     return;
                 }
@@ -423,7 +423,7 @@ namespace MiveRex.WinLssInventory.ViewModels
                         ServerProductResponseDataItem linqFirstItem = items.Where(linqItem =>
                                linqItem.LssCardId == keyValuePairItem.Key && linqItem.StockNo == stockNumberInLoop).FirstOrDefault();
 
-                        var items1 = items.Where(linqItem =>
+                        var itemsListForQuantity = items.Where(linqItem =>
                               linqItem.LssCardId == keyValuePairItem.Key && linqItem.StockNo == stockNumberInLoop).ToList();
 
                         ServerProductResponseDataItem serverProductResponseDataItemNajskorsiDatumExspiracie = null;
@@ -434,13 +434,13 @@ namespace MiveRex.WinLssInventory.ViewModels
                         // and then each one earlier than the running value replaces the chosen
                         // item. With no parsable date the fallback below uses the first item of
                         // the pair.
-                        foreach (var item12 in items1)
+                        foreach (var stockItem in itemsListForQuantity)
                         {
                             try
                             {
-                                Debug.WriteString("[winlss] QuickInventorySearchViewModel.cs ProcessItemList expiration " + item12.Expiration);
+                                Debug.WriteString("[winlss] QuickInventorySearchViewModel.cs ProcessItemList expiration " + stockItem.Expiration);
 
-                                if (DateTime.TryParse(item12.Expiration, out DateTime parsedDate))
+                                if (DateTime.TryParse(stockItem.Expiration, out DateTime parsedDate))
                                 {
                                     // You now have a valid DateTime object
 
@@ -449,19 +449,19 @@ namespace MiveRex.WinLssInventory.ViewModels
                                     if (najskorsiDatumExspiracie == DateTime.MinValue)
                                     {
                                         najskorsiDatumExspiracie = parsedDate;
-                                        serverProductResponseDataItemNajskorsiDatumExspiracie = item12;
+                                        serverProductResponseDataItemNajskorsiDatumExspiracie = stockItem;
                                     }
 
                                     if (parsedDate < najskorsiDatumExspiracie)
                                     {
                                         najskorsiDatumExspiracie = parsedDate;
-                                        serverProductResponseDataItemNajskorsiDatumExspiracie = item12;
+                                        serverProductResponseDataItemNajskorsiDatumExspiracie = stockItem;
                                     }
                                 }
                             }
                             catch (Exception exc)
                             {
-                                Debug.WriteString("[winlss] QuickInventorySearchViewModel.cs ProcessItemList foreach (ServerProductResponseDataItem item12 in items1) Exception : " + exc.Message + "  ");
+                                Debug.WriteString("[winlss] QuickInventorySearchViewModel.cs ProcessItemList foreach (ServerProductResponseDataItem stockItem in itemsListForQuantity) Exception : " + exc.Message + "  ");
                             }
                         }
 
@@ -475,11 +475,11 @@ namespace MiveRex.WinLssInventory.ViewModels
 
                         // Quantities are summed over every row with the same card and warehouse.
                         // For example, lots of 3, 0 and 5 give 8.
-                        int quantitySum = items1.Sum(item1 => item1.Quantity);
+                        int quantitySum = itemsListForQuantity.Sum(item => item.Quantity);
 
-                        items1.ForEach(item1 =>
+                        itemsListForQuantity.ForEach(item =>
                         {
-                            item1.GTINs.ForEach(gtin => QuickInventoryItemDetailCache.GTINs.Add(gtin));
+                            item.GTINs.ForEach(gtin => QuickInventoryItemDetailCache.GTINs.Add(gtin));
                         });
 
                         // A zero sum hides the row only when zero-quantity hiding is on. With
@@ -738,10 +738,10 @@ namespace MiveRex.WinLssInventory.ViewModels
                     {
                         // From a DataMatrix, only the product code is looked up. The rest of the
                         // parsed code is not used here.
-                        var codeObj = DataMatrixCode.ParseDataMatrix(barcode.Text);
+                        var dataMatrix = DataMatrixCode.ParseDataMatrix(barcode.Text);
                         QuickInventoryItemDetailCache.GTINs.Clear();
-                        QuickInventoryItemDetailCache.GTINs.Add(codeObj.ProductCode);
-                        gtinToProcess = codeObj.ProductCode;
+                        QuickInventoryItemDetailCache.GTINs.Add(dataMatrix.ProductCode);
+                        gtinToProcess = dataMatrix.ProductCode;
                     }
                     else if (barcode.BarcodeType == "EAN13" || barcode.BarcodeType == "EAN_13")
                     {
@@ -835,7 +835,7 @@ namespace MiveRex.WinLssInventory.ViewModels
                     {
                         // Deserializing here makes malformed JSON throw before processing, which
                         // skips ProcessProductsResponse.
-                        var cachedProduct = JsonConvert.DeserializeObject<List<ServerProductResponseDataItem>>(response);
+                        var parsedItems = JsonConvert.DeserializeObject<List<ServerProductResponseDataItem>>(response);
                         await ProcessProductsResponse(response);
                     }
                     catch (Exception exc)

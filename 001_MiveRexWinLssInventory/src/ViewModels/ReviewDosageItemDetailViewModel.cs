@@ -118,7 +118,7 @@ namespace MiveRex.WinLssInventory.ViewModels
             try
             {
                 Debug.WriteString($"[winlss] ItemDetailViewModel.cs {nameof(UpdateProductItemQuantity)}");
-                var c = new HttpHelper();
+                var httpHelper = new HttpHelper();
 
                 var newDepItem = new DosageItemPut();
 
@@ -128,19 +128,19 @@ namespace MiveRex.WinLssInventory.ViewModels
                 var saveItemQuantityToSaveReplaced =ItemQuantityToSave.Replace(',','.');
 
                 newDepItem.InStock = float.Parse(saveItemQuantityToSaveReplaced, CultureInfo.InvariantCulture);
-                newDepItem.DosageItemId = (((ServerDosageResponseDataItem) this.dataItem)).DosageItemId;
+                newDepItem.DosageItemId = ((ServerDosageResponseDataItem)this.dataItem).DosageItemId;
 
                 var putObject = new ClientDosagePutRequest();
                 putObject.Items.Add(newDepItem);
 
                 var jsonData = JsonConvert.SerializeObject(putObject);
                 Debug.WriteString($"[winlss] ItemDetailViewModel.cs {nameof(UpdateProductItemQuantity)} jsonData jsonData {jsonData}");
-                OptionalParam<bool> isOnline = new OptionalParam<bool>();
+                OptionalParam<bool> httpStatus = new OptionalParam<bool>();
 
                 // The save goes out as a PUT to "dosage" holding a single item with its new
                 // InStock. The screen navigates back only when this call does not throw; a failure
                 // is only logged, and the page stays open.
-                var responseString = await c.PutDataWithApiKey(AppSession.Instance.Token, jsonData, "dosage", isOnline);
+                var responseString = await httpHelper.PutDataWithApiKey(AppSession.Instance.Token, jsonData, "dosage", httpStatus);
                 Debug.WriteString($"[winlss] ItemDetailViewModel.cs {nameof(UpdateProductItemQuantity)} PutDataWithApiKey response {responseString}");
             
                 // This runs after an await and may continue off the main thread; it depends on
@@ -221,8 +221,8 @@ namespace MiveRex.WinLssInventory.ViewModels
                     // The format string is "F2", so the price always has two decimals. The comma
                     // is swapped for a dot so a culture with a decimal comma still shows 3.50, not
                     // 3,50; the setter then appends the euro sign.
-                    this.ItemPurchasePrice = currentItem.PurchasePrice.ToString(string.Format("F{0}", 2)).Replace(",", ".");
-                    this.ItemSalePrice = currentItem.SalePrice.ToString(string.Format("F{0}", 2)).Replace(",", ".");
+                    this.ItemPurchasePrice = currentItem.PurchasePrice.ToString("F2").Replace(",", ".");
+                    this.ItemSalePrice = currentItem.SalePrice.ToString("F2").Replace(",", ".");
                     if (currentItem.Expiration != null)
                         this.ItemExpirationDate = currentItem.Expiration.Value.ToString("MM/yy").Replace(".", "/");
                     else
@@ -312,12 +312,12 @@ namespace MiveRex.WinLssInventory.ViewModels
                
                 
 
-                var c = new HttpHelper();
+                var httpHelper = new HttpHelper();
 
 
                 // Called on every page appearance so the counter matches the server rather than a
                 // local tally.
-                var responseString = await c.GetDataWithApiKey(AppSession.Instance.Token, "", "dosage/itemscount");
+                var responseString = await httpHelper.GetDataWithApiKey(AppSession.Instance.Token, "", "dosage/itemscount");
             
 
                 var response =

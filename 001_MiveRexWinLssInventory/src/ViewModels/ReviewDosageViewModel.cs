@@ -119,8 +119,8 @@ namespace MiveRex.WinLssInventory.ViewModels
             // rescans from index 0. The scan ends when a removal leaves no item at or after index
             // i, or a kept item is the last one. Example: [Aspirin, Brufen, Calcium] with "bru"
             // removes Aspirin, keeps Brufen at 0 and removes Calcium at 1, leaving [Brufen].
-            bool whileStatement = InventoryItems.Count > 0;
-            while (whileStatement)
+            bool keepFiltering = InventoryItems.Count > 0;
+            while (keepFiltering)
             {
                 for (int i = 0; i < InventoryItems.Count; ++i)
                 {
@@ -135,7 +135,7 @@ namespace MiveRex.WinLssInventory.ViewModels
                         }
                         else
                         {
-                            whileStatement = false;
+                            keepFiltering = false;
                             break;
                         }
                     }
@@ -143,11 +143,11 @@ namespace MiveRex.WinLssInventory.ViewModels
                     {
                         if (InventoryItems.Count <= i)
                         {
-                            whileStatement = false;
+                            keepFiltering = false;
                         }
                         else if (InventoryItems.Count == (i + 1))
                         {
-                            whileStatement = false;
+                            keepFiltering = false;
                         }
                     }
                 }
@@ -181,8 +181,8 @@ namespace MiveRex.WinLssInventory.ViewModels
                                 //code placed here will execute after OK has been pressed in above popup
                                 Debug.WriteString("[winlss] ConfirmSendViewModel.cs SendDataBatch sending items");
                                 var httpHelper = new HttpHelper();
-                                var SendStock = new OptionalParam<bool>();
-                                var data = await httpHelper.PutDataWithApiKey(AppSession.Instance.Token, "", "dosage/close", SendStock);
+                                var httpStatus = new OptionalParam<bool>();
+                                var data = await httpHelper.PutDataWithApiKey(AppSession.Instance.Token, "", "dosage/close", httpStatus);
                                 //Send data to server and clear
                                 Debug.WriteString("[winlss] ConfirmSendViewModel.cs SendDataBatch " + data);
                                 // This flag is set before navigating back so the previous page can
@@ -218,8 +218,8 @@ namespace MiveRex.WinLssInventory.ViewModels
             try
             {
                 var httpHelper = new HttpHelper();
-                var paramIncludeZeroStock = new OptionalParam<bool>();
-                var response = await httpHelper.GetDataWithApiKey(AppSession.Instance.Token, "", "dosage", paramIncludeZeroStock, true);
+                var httpStatus = new OptionalParam<bool>();
+                var response = await httpHelper.GetDataWithApiKey(AppSession.Instance.Token, "", "dosage", httpStatus, true);
                 // convert string to ENUMERABLE object
                 Debug.WriteString("[winlss] ConfirmSendViewModel.cs LoadItems GET procuct result -> " + response + " \n");
                 // If the response has no Items list, the foreach below throws; the catch at the
@@ -236,7 +236,7 @@ namespace MiveRex.WinLssInventory.ViewModels
                     // Formats to two decimals with a euro sign and a trailing space. The comma is
                     // replaced so comma-decimal cultures give the same text, e.g. 3.5 becomes
                     // "3.50€ ".
-                    newItem.ItemSalePrice = (item.SalePrice.ToString(string.Format("F{0}", 2)) + "€ ").Replace(",", ".");
+                    newItem.ItemSalePrice = (item.SalePrice.ToString("F2") + "€ ").Replace(",", ".");
                     // The displayed code joins Rzl and Code with no separator.
                     newItem.ItemCode = item.Rzl + item.Code;
                     newItem.ItemSuplement = item.Suplement != null ? item.Suplement : "";

@@ -162,7 +162,7 @@ namespace MiveRex.WinLssInventory.ViewModels
             {
                 // The quantities of all rows are summed into the first row. Callers pass a
                 // single-row list, so the result equals that row's own quantity.
-                items[0].Quantity = items.Sum(item1 => item1.Quantity);
+                items[0].Quantity = items.Sum(item => item.Quantity);
                 string ItemDataInJsonStringFormat = JsonConvert.SerializeObject(items[0]);
                 Debug.WriteString($"[winlss] ItemDetailViewModel.cs ProcessProductsResponseAsSingleProduct {ItemDataInJsonStringFormat}");
 
@@ -620,8 +620,8 @@ namespace MiveRex.WinLssInventory.ViewModels
                     ItemProducer = item.Producer;
                     // Two decimals are used, and a culture decimal comma is turned into a dot. For
                     // example, 12.5 becomes "12.50", and the setter then shows "12.50€".
-                    ItemPurchasePrice = item.PurchasePrice.ToString(string.Format("F{0}", 2)).Replace(",", ".");
-                    ItemSalePrice = item.SalePrice.ToString(string.Format("F{0}", 2)).Replace(",", ".");
+                    ItemPurchasePrice = item.PurchasePrice.ToString("F2").Replace(",", ".");
+                    ItemSalePrice = item.SalePrice.ToString("F2").Replace(",", ".");
 
                     if (item.Expiration != null)
                     {
@@ -887,9 +887,9 @@ namespace MiveRex.WinLssInventory.ViewModels
                       await SaveNewItemQuantity(barcode);
                 }
             }
-            catch (Exception E)
+            catch (Exception exception)
             {
-                Debug.WriteString($"[winlss] ItemDetailViewModel.cs OnBarcodeScanned Exception: {E.Message}");
+                Debug.WriteString($"[winlss] ItemDetailViewModel.cs OnBarcodeScanned Exception: {exception.Message}");
                 Interlocked.Exchange(ref WinLSS.Helpers.AppSession.Instance.IsProcessingBarcode, 0);
                 return;
             }

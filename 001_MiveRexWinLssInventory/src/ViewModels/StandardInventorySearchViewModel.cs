@@ -16,24 +16,11 @@ using ZXing.Mobile;
 using Xamarin.Essentials;
 using MiveRex.WinLssInventory.NativeControls;
 using Strings = MiveRex.WinLssInventory.Helpers.Strings;
-using System.Collections.Generic;
-using Xamarin.Forms;
 using DevExpress.XamarinForms.Editors;
-using System.Collections.ObjectModel;
-using Xamarin.CommunityToolkit.Helpers;
-using Xamarin.CommunityToolkit.ObjectModel;
-using MiveRex.WinLssInventory.Helpers;
-using MiveRex.WinLssInventory.Services;
-using System.Threading.Tasks;
-using Xamarin.Forms;
 using System.Threading;
-using MiveRex.WinLssInventory.NativeControls;
 using Newtonsoft.Json;
-using MiveRex.WinLssInventory.JsonTemplates;
-using MiveRex.WinLssInventory.Models;
 using Xamarin.CommunityToolkit.Extensions;
 using ZXing;
-using ZXing.Mobile;
 
 using Barcode = MiveRex.WinLssInventory.Models.Barcode;
 using MiveRex.WinLssInventory.Controls;
@@ -425,7 +412,7 @@ namespace MiveRex.WinLssInventory.ViewModels
                         var itemsListForQuantity = items.Where(linqItem => linqItem.LssCardId == keyValuePairItem.Key && linqItem.StockNo == stockNumberInLoop).ToList();
                         // The group total is the sum of its rows; for example lines of 4, 0 and 6
                         // pieces give "10 ks".
-                        var SumQuantity = itemsListForQuantity.Sum(item1 => item1.Quantity);
+                        var SumQuantity = itemsListForQuantity.Sum(item => item.Quantity);
                         // A group whose total is zero is left out only when zero quantities are
                         // hidden.
                         if(!(SumQuantity == 0 && ApplicationSettings.IsHideZeroQuantitytItemsActive == true))
@@ -475,7 +462,7 @@ namespace MiveRex.WinLssInventory.ViewModels
                                     }
                                     // Price has two decimals, a dot as separator and a euro sign,
                                     // for example 12.5 becomes "12.50€" in every culture.
-                                    var inventoryItemDetailModel = new InventoryItemDetailModel((item.SalePrice.ToString(string.Format("F{0}", 2)) + "€").Replace(",", "."), item.Expiration,
+                                    var inventoryItemDetailModel = new InventoryItemDetailModel((item.SalePrice.ToString("F2") + "€").Replace(",", "."), item.Expiration,
                                item.Lot, ApplicationSettings.IsHideCountOfAllItemsActive == true ? "" : item.Quantity.ToString(), lssCardItemSerialized,
                                "");
                                     // Keeps the row's GTINs so opening the detail can fill the

@@ -75,10 +75,10 @@ namespace MiveRex.WinLssInventory.ViewModels
                                 // the bare "device/steal/" path.
                                 var responseString = await httpHelper.PutDataWithApiKey(AppSession.Instance.Token,"", "device/steal/" + item.DeviceId, null);
                                 Debug.WriteString("[winlss] SystemManagementDevicesViewModel CloneDevice device/steal result " + responseString);
-                                var PointsResponse = JsonConvert.DeserializeObject<DeviceStealResponseData>(responseString);
+                                var stealResponse = JsonConvert.DeserializeObject<DeviceStealResponseData>(responseString);
                                 // Success is recognised only by this exact message text; any other
                                 // message, or a failed request, is shown as an error.
-                                if (PointsResponse?.Message == "Successfully changed")
+                                if (stealResponse?.Message == "Successfully changed")
                                 {
                                     Shell.Current.Dispatcher.BeginInvokeOnMainThread(async () =>
                                     {
@@ -169,23 +169,23 @@ namespace MiveRex.WinLssInventory.ViewModels
                 // CloneDevice.
                 AppSession.Instance.IsDosageOpened = serverResponse.ItemsCount > 0;
 
-                OptionalParam<bool> optionalParam = new OptionalParam<bool>();
+                OptionalParam<bool> httpStatus = new OptionalParam<bool>();
 
                 HttpHelper httpHelper2 = new HttpHelper();
 
 
-                var responseString2 = await httpHelper2.GetDataWithApiKey(AppSession.Instance.Token,"", "device/other", optionalParam, true);
+                var otherDevicesResponseString = await httpHelper2.GetDataWithApiKey(AppSession.Instance.Token,"", "device/other", httpStatus, true);
 
-                var List = JsonConvert.DeserializeObject<List<ServerDevicesOtherResponseData>>(responseString2);
+                var otherDevices = JsonConvert.DeserializeObject<List<ServerDevicesOtherResponseData>>(otherDevicesResponseString);
                 DeviceItems.Clear();
-                foreach (var serverResponse2 in List)
+                foreach (var otherDevice in otherDevices)
                 {
-                    Debug.WriteString("[winlss] SystemManagementDevicesViewModel.cs OnPageAppearing  foreach loop " + serverResponse2.DeviceName);
+                    Debug.WriteString("[winlss] SystemManagementDevicesViewModel.cs OnPageAppearing  foreach loop " + otherDevice.DeviceName);
                     // Devices with no items in an open count are skipped; they have nothing to
                     // take over.
-                    if (serverResponse2.ItemsInOpenDosage != 0)
+                    if (otherDevice.ItemsInOpenDosage != 0)
                     {
-                        DeviceItemModel item = new DeviceItemModel(serverResponse2.DeviceName, serverResponse2.OperatorName, "", serverResponse2.DeviceId, serverResponse2.ItemsInOpenDosage.ToString());
+                        DeviceItemModel item = new DeviceItemModel(otherDevice.DeviceName, otherDevice.OperatorName, "", otherDevice.DeviceId, otherDevice.ItemsInOpenDosage.ToString());
                         DeviceItems.Add(item);
                     }
                 }
