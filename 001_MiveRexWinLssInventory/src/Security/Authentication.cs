@@ -93,8 +93,6 @@ namespace MiveRex.WinLssInventory.Security
 
         public static async Task Loggout()
         {
-            AppShell appShell = (AppShell)AppShell.Current;
-
             /* Odhlásiť! */
             LoginPayload = null;
             IsAuthenticated = false;

@@ -66,9 +66,9 @@ namespace MiveRex.WinLssInventory.Services
         private void SetBasicAuthenticationHeader(string username, string password)
         {
             string credentials = username + ":" + password;
-            string hash = Convert.ToBase64String(Encoding.UTF8.GetBytes(credentials));
+            string encodedCredentials = Convert.ToBase64String(Encoding.UTF8.GetBytes(credentials));
 
-            client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Basic", hash);
+            client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Basic", encodedCredentials);
         }
 
         private void SetBearerAuthenticationHeader()

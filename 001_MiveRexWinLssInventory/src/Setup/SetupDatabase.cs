@@ -66,13 +66,13 @@ namespace MiveRex.WinLssInventory.Setup
                         // setup basic data if missing
                         List<SetupItem> seed = new List<SetupItem>()
                         {
-                            new SetupItem() { Name = SetupVariables.Server, Value = "http://192.168.0.106:8078", DataType = "System.String", Description = "IP Adresa servera", Visibility = 0 },
-                            new SetupItem() { Name = SetupVariables.DeviceName, Value = "Device 1", DataType = "System.String", Description = "Názov zariadenia", Visibility = 1 },
-                            new SetupItem() { Name = SetupVariables.Language, Value = "sk", DataType = "System.String", Description = "Jazyk", List = "sk;en", Visibility = 0 },
-                            new SetupItem() { Name = SetupVariables.Scanner, Value = "Zebra", DataType = "System.String", Description = "Ovládač skenera", List = "Camera;Honeywell;Zebra", Visibility = 0 },
-                            new SetupItem() { Name = SetupVariables.UserPin, Value = "0000", DataType = "System.String", Description = "Používateľský PIN", Visibility = 1 },
-                            new SetupItem() { Name = SetupVariables.PageSize, Value = "45", DataType = "System.Int32", Description = "Veľkosť stránky", Visibility = 0 },
-                            new SetupItem() { Name = SetupVariables.PageSize, Value = "test device", DataType = "System.String", Description = "win lss device id", Visibility = 0 }
+                            new SetupItem() { Name = SetupVariables.Server, Value = "http://192.168.0.106:8078", DataType = "System.String", Description = "IP Adresa servera", Visibility = (int)SetupVisibility.Public },
+                            new SetupItem() { Name = SetupVariables.DeviceName, Value = "Device 1", DataType = "System.String", Description = "Názov zariadenia", Visibility = (int)SetupVisibility.Private },
+                            new SetupItem() { Name = SetupVariables.Language, Value = "sk", DataType = "System.String", Description = "Jazyk", List = "sk;en", Visibility = (int)SetupVisibility.Public },
+                            new SetupItem() { Name = SetupVariables.Scanner, Value = "Zebra", DataType = "System.String", Description = "Ovládač skenera", List = "Camera;Honeywell;Zebra", Visibility = (int)SetupVisibility.Public },
+                            new SetupItem() { Name = SetupVariables.UserPin, Value = "0000", DataType = "System.String", Description = "Používateľský PIN", Visibility = (int)SetupVisibility.Private },
+                            new SetupItem() { Name = SetupVariables.PageSize, Value = "45", DataType = "System.Int32", Description = "Veľkosť stránky", Visibility = (int)SetupVisibility.Public },
+                            new SetupItem() { Name = SetupVariables.PageSize, Value = "test device", DataType = "System.String", Description = "win lss device id", Visibility = (int)SetupVisibility.Public }
                         };
 
                         // save setup items

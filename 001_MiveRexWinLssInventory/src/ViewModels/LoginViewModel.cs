@@ -191,7 +191,7 @@ namespace MiveRex.WinLssInventory.ViewModels
                                 Debug.WriteString($"[winlss] LoginModel.cs ProcessQRCodeScanResult login first time");
 
                                 SetupItem itemWinLssDeviceId = new SetupItem();
-                                itemWinLssDeviceId.Visibility = 1;
+                                itemWinLssDeviceId.Visibility = (int)SetupVisibility.Private;
                                 itemWinLssDeviceId.Value = serverDeviceResponseData.DeviceId;
                                 itemWinLssDeviceId.Name = "WinLssDeviceId";
                                 // Persists the server-assigned device id under "WinLssDeviceId"
