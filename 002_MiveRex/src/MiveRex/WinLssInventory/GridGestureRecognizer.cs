@@ -55,13 +55,13 @@ namespace MiveRex.WinLssInventory
                     {
                         foreach (var gestureRecognizer in this.Element.GestureRecognizers.Where(x => x.GetType() == typeof(PressedGestureRecognizer)))
                         {
-                            var pressedEventArgs = gestureRecognizer as PressedGestureRecognizer;
+                            var pressedRecognizer = gestureRecognizer as PressedGestureRecognizer;
                             // Always non-null after the exact type filter; kept as a guard.
-                            if (pressedEventArgs != null)
+                            if (pressedRecognizer != null)
                             {
-                                if (pressedEventArgs.Command != null)
+                                if (pressedRecognizer.Command != null)
                                 {
-                                    pressedEventArgs.Command.Execute(pressedEventArgs.CommandParameter);
+                                    pressedRecognizer.Command.Execute(pressedRecognizer.CommandParameter);
                                 }
                             }
                         }
@@ -71,12 +71,12 @@ namespace MiveRex.WinLssInventory
                     {
                         foreach (var gestureRecognizer in this.Element.GestureRecognizers.Where(x => x.GetType() == typeof(ReleasedGestureRecognizer)))
                         {
-                            var pressedEventArgs = gestureRecognizer as ReleasedGestureRecognizer;
-                            if (pressedEventArgs != null)
+                            var releasedRecognizer = gestureRecognizer as ReleasedGestureRecognizer;
+                            if (releasedRecognizer != null)
                             {
-                                if (pressedEventArgs.Command != null)
+                                if (releasedRecognizer.Command != null)
                                 {
-                                    pressedEventArgs.Command.Execute(pressedEventArgs.CommandParameter);
+                                    releasedRecognizer.Command.Execute(releasedRecognizer.CommandParameter);
                                 }
                             }
                         }

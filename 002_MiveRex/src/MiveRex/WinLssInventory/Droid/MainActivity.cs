@@ -33,7 +33,7 @@ namespace MiveRex.WinLssInventory.Droid
         /// <summary>
         /// Set on pause so that resume re-initializes only a scanner that was actually closed.
         /// </summary>
-        bool isScannedPaused = false;
+        bool isScannerPaused = false;
         /// <summary>
         /// Assigned only after the scanner is set up, so code that uses it sees null until then.
         /// </summary>
@@ -107,8 +107,7 @@ namespace MiveRex.WinLssInventory.Droid
 
                 // Without the EMDK service no hardware reader is available, so scanning is forced
                 // onto the camera.
-                bool ret = IsPackageInstalled("com.symbol.emdk.emdkservice");
-                if (!ret)
+                if (!IsPackageInstalled("com.symbol.emdk.emdkservice"))
                 {
                     ApplicationSettings.IsCameraUsedForScanning = true;
                     ApplicationSettings.OnlyCameraAvailableForScanning = true;
@@ -154,7 +153,7 @@ namespace MiveRex.WinLssInventory.Droid
                     Name = "IsGoBackFromDetailsOnKeyboardSubmitInactive",
                     Value = ApplicationSettings.IsGoBackFromDetailsOnKeyboardSubmitInactive.ToString(),
                     DataType = typeof(string).ToString(),
-                    Visibility = 0
+                    Visibility = (int)SetupVisibility.Public
                 };
                 Helpers.Debug.WriteString($"[winlss] LoadSavedDataFromSQLite item.Name, item.Value {item.Name} {item.Value}");
                 await SetupDatabase.Current.SaveItem(item);
@@ -169,7 +168,7 @@ namespace MiveRex.WinLssInventory.Droid
                     Name = "IsSoundOnScanInactive",
                     Value = ApplicationSettings.IsSoundOnScanInactive.ToString(),
                     DataType = typeof(string).ToString(),
-                    Visibility = 0
+                    Visibility = (int)SetupVisibility.Public
                 };
                 Helpers.Debug.WriteString($"[winlss] MainActivity.cs LoadSavedDataFromSQLite item1.Name, item1.Value {item1.Name} {item1.Value}");
                 await SetupDatabase.Current.SaveItem(item1);
@@ -183,7 +182,7 @@ namespace MiveRex.WinLssInventory.Droid
                     Name = "IsHideZeroQuantitytItemsActive",
                     Value = ApplicationSettings.IsHideZeroQuantitytItemsActive.ToString(),
                     DataType = typeof(string).ToString(),
-                    Visibility = 0
+                    Visibility = (int)SetupVisibility.Public
                 };
                 Helpers.Debug.WriteString($"[winlss] MainActivity.cs LoadSavedDataFromSQLite item1.Name, item1.Value {item2.Name} {item2.Value}");
                 await SetupDatabase.Current.SaveItem(item2);
@@ -197,7 +196,7 @@ namespace MiveRex.WinLssInventory.Droid
                     Name = "IsDisplayAllItemsCountsActive",
                     Value = ApplicationSettings.IsDisplayAllItemsCountsActive.ToString(),
                     DataType = typeof(string).ToString(),
-                    Visibility = 0
+                    Visibility = (int)SetupVisibility.Public
                 };
                 Helpers.Debug.WriteString($"[winlss] MainActivity.cs LoadSavedDataFromSQLite item1.Name, item1.Value {item3.Name} {item3.Value}");
                 await SetupDatabase.Current.SaveItem(item3);
@@ -211,7 +210,7 @@ namespace MiveRex.WinLssInventory.Droid
                     Name = "IsHideCountOfAllItemsActive",
                     Value = ApplicationSettings.IsHideCountOfAllItemsActive.ToString(),
                     DataType = typeof(string).ToString(),
-                    Visibility = 0
+                    Visibility = (int)SetupVisibility.Public
                 };
                 Helpers.Debug.WriteString($"[winlss] MainActivity.cs LoadSavedDataFromSQLite item1.Name, item1.Value {item4.Name} {item4.Value}");
                 await SetupDatabase.Current.SaveItem(item4);
@@ -279,7 +278,7 @@ namespace MiveRex.WinLssInventory.Droid
                 Helpers.Debug.WriteString($"[winlss] MainActivity.cs OnPause");
                 if (Scanner != null)
                     await Scanner.CloseReaderAsync();
-                isScannedPaused = true;
+                isScannerPaused = true;
             }
             catch (Exception e)
             {
@@ -295,13 +294,13 @@ namespace MiveRex.WinLssInventory.Droid
             base.OnResume();
             try
             {
-                if (Scanner != null && isScannedPaused)
+                if (Scanner != null && isScannerPaused)
                 {
                     await Scanner.Init(this);
                     Scanner.Use(null);
                     await Scanner.OpenReaderAsync();
                     await Scanner.EnableReaderAsync(false);
-                    isScannedPaused = false;
+                    isScannerPaused = false;
                 }
             }
             catch (Exception e)

@@ -19,18 +19,18 @@ namespace Melralin.Atom.Droid.Native
         [Obsolete]
         string IDeviceName.DeviceName()
         {
-            string stbDeviceName = "unknown device";
+            string deviceName = "unknown device";
 
             try
             {
-                stbDeviceName = DeviceInfo.Name;
-                return stbDeviceName;
+                deviceName = DeviceInfo.Name;
+                return deviceName;
             }
             catch (Exception)
             {
             }
 
-            return stbDeviceName;
+            return deviceName;
         }
     }
 }

@@ -62,17 +62,17 @@ namespace MiveRex.WinLssInventory.Droid.Native
 
                 // Install it
                 Intent intent = new Intent(Intent.ActionView);
-                Android.Net.Uri ApkPath = null;
-                if ((int)Android.OS.Build.VERSION.SdkInt < (int)Android.OS.BuildVersionCodes.N)
+                Android.Net.Uri apkUri = null;
+                if (Android.OS.Build.VERSION.SdkInt < Android.OS.BuildVersionCodes.N)
                 {
-                    ApkPath = Android.Net.Uri.FromFile(new Java.IO.File(fileName));
+                    apkUri = Android.Net.Uri.FromFile(new Java.IO.File(fileName));
                 }
                 else
                 {
-                    ApkPath = AndroidX.Core.Content.FileProvider.GetUriForFile(AutoUpdate.Context, AutoUpdate.Authority, new Java.IO.File(fileName));
+                    apkUri = AndroidX.Core.Content.FileProvider.GetUriForFile(AutoUpdate.Context, AutoUpdate.Authority, new Java.IO.File(fileName));
                 }
 
-                intent.SetDataAndType(ApkPath, "application/vnd.android.package-archive");
+                intent.SetDataAndType(apkUri, "application/vnd.android.package-archive");
                 intent.SetFlags(ActivityFlags.GrantReadUriPermission);
                 intent.AddFlags(ActivityFlags.NewTask);
                 intent.AddFlags(ActivityFlags.ClearTop);

@@ -50,17 +50,17 @@ namespace MiveRex.WinLssInventory.Droid.Native
 
             // Install it
             Android.Content.Intent intent = new Android.Content.Intent(Android.Content.Intent.ActionView);
-            Android.Net.Uri ApkPath = null;
-            if ((int)Android.OS.Build.VERSION.SdkInt < (int)Android.OS.BuildVersionCodes.M)
+            Android.Net.Uri apkUri = null;
+            if (Android.OS.Build.VERSION.SdkInt < Android.OS.BuildVersionCodes.M)
             {
-                ApkPath = Android.Net.Uri.FromFile(new Java.IO.File(fileName));
+                apkUri = Android.Net.Uri.FromFile(new Java.IO.File(fileName));
             }
             else
             {
-                ApkPath = AndroidX.Core.Content.FileProvider.GetUriForFile(AutoUpdate.Context, AutoUpdate.Authority, new Java.IO.File(fileName));
+                apkUri = AndroidX.Core.Content.FileProvider.GetUriForFile(AutoUpdate.Context, AutoUpdate.Authority, new Java.IO.File(fileName));
             }
 
-            intent.SetDataAndType(ApkPath, "application/vnd.android.package-archive");
+            intent.SetDataAndType(apkUri, "application/vnd.android.package-archive");
             intent.SetFlags(Android.Content.ActivityFlags.GrantReadUriPermission);
             // No NewTask flag is set, so AutoUpdate.Context must be an activity for this start to
             // succeed.

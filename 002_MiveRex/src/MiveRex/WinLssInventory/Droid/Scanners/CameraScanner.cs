@@ -1,5 +1,3 @@
-using Honeywell.AIDC.CrossPlatform;
-
 namespace MiveRex.WinLssInventory.Droid.Scanners
 {
     /// <summary>
